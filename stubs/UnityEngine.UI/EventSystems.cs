@@ -1,0 +1,143 @@
+// Stand-in for UnityEngine.EventSystems (Unity UI package): UIBehaviour, pointer event data, the
+// pointer/drag handler interfaces and ExecuteEvents. There is no input module or raycaster: a host
+// or test hands events to objects through ExecuteEvents.Execute or calls the handlers directly.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    // Base of the UI components: overridable callbacks (found by the engine by name, as Unity does).
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current;
+    }
+
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+        public virtual bool used { get { return m_Used; } }
+        public virtual void Use() { m_Used = true; }
+        public virtual void Reset() { m_Used = false; }
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+        public GameObject selectedObject;
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2,
+        }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public int pointerId;
+        public Vector2 position;
+        public Vector2 delta;
+        public Vector2 pressPosition;
+        public int clickCount;
+        public float clickTime;
+        public bool dragging;
+        public InputButton button;
+        public GameObject pointerPress;
+        public GameObject pointerDrag;
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+
+        // Calls functor on every active, enabled component of target implementing T; true if any.
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null || !target.activeInHierarchy)
+            {
+                return false;
+            }
+            var handlers = new List<T>();
+            foreach (var c in target.GetComponents<Component>())
+            {
+                var b = c as Behaviour;
+                if (c is T h && (b == null || b.isActiveAndEnabled))
+                {
+                    handlers.Add(h);
+                }
+            }
+            foreach (var h in handlers)
+            {
+                functor(h, eventData);
+            }
+            return handlers.Count > 0;
+        }
+    }
+}

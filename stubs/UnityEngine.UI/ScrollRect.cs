@@ -1,0 +1,200 @@
+// Stand-in for UnityEngine.UI.ScrollRect and Slider (Unity UI package). ScrollRect: a drag moves
+// content by the pointer delta on the enabled axes, kept inside the view (no elasticity or
+// inertia); content moved any way (drag or code) raises onValueChanged with normalizedPosition in
+// the next LateUpdate. Positions assume content is a child of the viewport.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
+        public RectTransform content;
+        public RectTransform viewport;
+        public bool horizontal = true;
+        public bool vertical = true;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        private RectTransform prevContent;
+        private Vector2 prevPosition;
+
+        private RectTransform viewRect { get { return viewport != null ? viewport : GetComponent<RectTransform>(); } }
+
+        protected override void OnEnable()
+        {
+            prevContent = content;
+            prevPosition = content != null ? content.anchoredPosition : Vector2.zero;
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (content != prevContent)
+            {
+                OnEnable();
+                return;
+            }
+            if (content != null && content.anchoredPosition != prevPosition)
+            {
+                prevPosition = content.anchoredPosition;
+                onValueChanged.Invoke(normalizedPosition);
+            }
+        }
+
+        // Content's rect min corner in its parent's (the view's) space.
+        private Vector2 ContentMin()
+        {
+            var p = content.parent as RectTransform;
+            Rect pr = p != null ? p.rect : new Rect(0, 0, 0, 0);
+            Rect cr = content.rect;
+            Vector2 a0 = content.anchorMin, a1 = content.anchorMax, pv = content.pivot, ap = content.anchoredPosition;
+            float x = pr.xMin + (a0.x + (a1.x - a0.x) * pv.x) * pr.width + ap.x - pv.x * cr.width;
+            float y = pr.yMin + (a0.y + (a1.y - a0.y) * pv.y) * pr.height + ap.y - pv.y * cr.height;
+            return new Vector2(x, y);
+        }
+
+        // 0 when content's left/bottom edge is at the view's, 1 at the right/top edge.
+        private float GetNormalized(int axis)
+        {
+            if (content == null)
+            {
+                return 0;
+            }
+            float viewMin = axis == 0 ? viewRect.rect.xMin : viewRect.rect.yMin;
+            float viewSize = axis == 0 ? viewRect.rect.width : viewRect.rect.height;
+            float contentMin = axis == 0 ? ContentMin().x : ContentMin().y;
+            float contentSize = axis == 0 ? content.rect.width : content.rect.height;
+            if (contentSize <= viewSize)
+            {
+                return viewMin > contentMin ? 1 : 0;
+            }
+            return (viewMin - contentMin) / (contentSize - viewSize);
+        }
+
+        private void SetNormalized(float value, int axis)
+        {
+            if (content == null)
+            {
+                return;
+            }
+            float range = axis == 0 ? content.rect.width - viewRect.rect.width : content.rect.height - viewRect.rect.height;
+            float shift = (value - GetNormalized(axis)) * Mathf.Max(range, 0);
+            Vector2 ap = content.anchoredPosition;
+            if (axis == 0)
+            {
+                ap.x -= shift;
+            }
+            else
+            {
+                ap.y -= shift;
+            }
+            content.anchoredPosition = ap;
+        }
+
+        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
+        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
+
+        public Vector2 normalizedPosition
+        {
+            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
+            set
+            {
+                SetNormalized(value.x, 0);
+                SetNormalized(value.y, 1);
+            }
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (content == null || eventData.button != PointerEventData.InputButton.Left || !IsActive())
+            {
+                return;
+            }
+            Vector2 ap = content.anchoredPosition;
+            if (horizontal)
+            {
+                ap.x += eventData.delta.x;
+            }
+            if (vertical)
+            {
+                ap.y += eventData.delta.y;
+            }
+            content.anchoredPosition = ap;
+            // Keep content covering the view: clamp normalized positions to 0..1.
+            Vector2 n = normalizedPosition;
+            if (horizontal && (n.x < 0 || n.x > 1))
+            {
+                horizontalNormalizedPosition = Mathf.Clamp01(n.x);
+            }
+            if (vertical && (n.y < 0 || n.y > 1))
+            {
+                verticalNormalizedPosition = Mathf.Clamp01(n.y);
+            }
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+        }
+    }
+
+    public class Slider : UIBehaviour
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float m_MinValue = 0;
+        [SerializeField] private float m_MaxValue = 1;
+        [SerializeField] private bool m_WholeNumbers = false;
+        [SerializeField] protected float m_Value;
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
+
+        public virtual float value
+        {
+            get { return m_Value; }
+            set { Set(value, true); }
+        }
+
+        public float normalizedValue
+        {
+            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
+            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
+        }
+
+        public virtual void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        protected virtual void Set(float input, bool sendCallback)
+        {
+            float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers)
+            {
+                v = Mathf.Round(v);
+            }
+            if (v == m_Value)
+            {
+                return;
+            }
+            m_Value = v;
+            if (sendCallback)
+            {
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+}
