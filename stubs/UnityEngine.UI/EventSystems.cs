@@ -31,20 +31,14 @@ namespace UnityEngine.EventSystems
         public static EventSystem current;
     }
 
-    public abstract class AbstractEventData
-    {
-        protected bool m_Used;
-        public virtual bool used { get { return m_Used; } }
-        public virtual void Use() { m_Used = true; }
-        public virtual void Reset() { m_Used = false; }
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
         }
-        public GameObject selectedObject;
+
+        public bool used { get; private set; }
+        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
@@ -63,10 +57,7 @@ namespace UnityEngine.EventSystems
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
         public int clickCount;
-        public float clickTime;
-        public bool dragging;
         public InputButton button;
         public GameObject pointerPress;
         public GameObject pointerDrag;
