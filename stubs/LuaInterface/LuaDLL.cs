@@ -22,10 +22,19 @@ namespace LuaInterface
         public const int LUA_REGISTRYINDEX = -1001000;
     }
 
+    // Message: the Lua error; StackTrace: the Lua traceback (when the error came from a call), then the C# one.
     public class LuaException : Exception
     {
-        public LuaException(string msg) : base(msg)
+        readonly string luaTrace;
+
+        public LuaException(string msg, string luaTrace = null) : base(msg)
         {
+            this.luaTrace = luaTrace;
+        }
+
+        public override string StackTrace
+        {
+            get { return luaTrace == null ? base.StackTrace : luaTrace.TrimStart('\n') + "\n" + base.StackTrace; }
         }
     }
 

@@ -66,7 +66,7 @@ function H.find(name)
     end
     return v
 end
-function H.trace(m) return debug.traceback(tostring(m), 2) end
+function H.trace(m) return { tostring(m), debug.traceback('', 2) } end
 local searchers = package.searchers
 for i = #searchers, 2, -1 do searchers[i] = nil end
 searchers[2] = function(name)
@@ -159,9 +159,16 @@ return H
             LuaStatus status = L.PCall(nargs, -1, top + 1);
             if (status != LuaStatus.OK)
             {
-                string msg = ToLua.ToStr(L, -1) ?? "error object is not a string";
+                string msg = ToLua.ToStr(L, -1), trace = null;
+                if (L.Type(-1) == LuaType.Table)
+                {
+                    L.RawGetInteger(-1, 1);
+                    L.RawGetInteger(-2, 2);
+                    msg = ToLua.ToStr(L, -2);
+                    trace = ToLua.ToStr(L, -1);
+                }
                 L.SetTop(top);
-                throw new LuaException(msg);
+                throw new LuaException(msg ?? "error object is not a string", trace);
             }
             int n = L.GetTop() - top - 1;
             object[] results = new object[n];
