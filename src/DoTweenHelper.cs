@@ -302,6 +302,10 @@ public class DoTweenHelper {
     }
 
     public void Pause(GameObject go) {
+        // Tweens made by the shortcuts target the component they animate.
+        foreach (Component c in go.GetComponents<Component>()) {
+            DOTween.Pause(c);
+        }
     }
 
     public void KillAll() {

@@ -45,8 +45,7 @@ public class Logger {
         if (GameData.debug) {
             Debug.Log(info);
         } else {
-            // hh is a 12-hour clock with no AM/PM mark, so 1 AM and 1 PM print the same.
-            string time = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+            string time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             sw.WriteLine(string.Format("[{0}] {1}", time, info));
             sw.Flush();
         }
@@ -56,7 +55,7 @@ public class Logger {
         if (GameData.debug) {
             Debug.LogWarning(info);
         } else {
-            string time = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+            string time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             string s = string.Format("[{0}] {1}", time, info);
             sw.WriteLine(s);
             sw.Flush();
@@ -73,7 +72,7 @@ public class Logger {
         if (GameData.debug) {
             Debug.LogError(info);
         } else {
-            string time = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+            string time = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             string s = string.Format("[{0}] {1}", time, info);
             sw.WriteLine(s);
             sw.Flush();

@@ -184,17 +184,15 @@ public class Root : MonoBehaviour
         {
             if (settingLevel == 0)
             {
-                // Level 0 divides by the ratio while levels 1 and 2 multiply, so the second
-                // dimension follows a different rule at level 0.
                 Screen.SetResolution(360, (int)(360 / screenrRatio), true);
             }
             else if (settingLevel == 1)
             {
-                Screen.SetResolution(540, (int)(screenrRatio * 960), true);
+                Screen.SetResolution(540, (int)(540 / screenrRatio), true);
             }
             else
             {
-                Screen.SetResolution(720, (int)(screenrRatio * 1280), true);
+                Screen.SetResolution(720, (int)(720 / screenrRatio), true);
             }
         }
         else

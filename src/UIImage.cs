@@ -65,7 +65,7 @@ public class UIImage : Image
     /// </summary>
     public void setHollws(Rect[] hollows)
     {
-        Texture2D hollowTex = new Texture2D((int)rectTransform.sizeDelta.x, (int)rectTransform.sizeDelta.y, TextureFormat.RGB24, false);
+        Texture2D hollowTex = new Texture2D((int)rectTransform.sizeDelta.x, (int)rectTransform.sizeDelta.y, TextureFormat.RGBA32, false);
         Color color = new Color(0, 0, 0, 1);
         Color[] colors = new Color[hollowTex.width * hollowTex.height];
         for (int i = 0; i != colors.Length; i++)

@@ -162,7 +162,7 @@ public class UIList : MonoBehaviour {
 				var x = vw - padding.right - w;
 				var y = padding.top;
 				foreach (var element in elements) {
-					if (x - w - padding.left < 0) {
+					if (x - padding.left < 0) {
 						x = vw - padding.right - w;
 						y = y + spacing.y + h;
 					}

@@ -248,6 +248,8 @@ namespace sdk
 
         public override void onPaySuccess(PayResult payResult)
         {
+            Debug.Log("CQuickSDK 支付成功 quicksdk");
+            GameData.sdkManager.callback(Event.onPaySuccess, null);
         }
 
         public override void onPayCancel(PayResult payResult)

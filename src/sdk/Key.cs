@@ -33,6 +33,8 @@ namespace sdk
         orderCount,
         partyName,
         productID,
-        ext
+        ext,
+        roleGender,
+        rolePower
     }
 }

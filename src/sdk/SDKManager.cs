@@ -157,10 +157,7 @@ namespace sdk
 			GameData.sdkManager.callback (Event.onExit, Data.deserialize (args));
         }
 
-        /// <summary>
-        /// The method name is capitalised here, but it still maps to Event.onDefaultExit.
-        /// </summary>
-        public void OnDefaultExit(string args)
+        public void onDefaultExit(string args)
         {
 			GameData.sdkManager.callback (Event.onDefaultExit, Data.deserialize (args));
         }
