@@ -38,18 +38,12 @@ namespace DG.Tweening
             Make(target, () => target.localEulerAngles, v => target.localRotation = Quaternion.Euler(v), endValue, duration, V3, Rotation(mode));
 
         // Euler end for a start: Fast = shortest way per axis, FastBeyond360 = as given, *AxisAdd = by the amount.
-        static Func<Vector3, Vector3, Vector3> Rotation(RotateMode mode)
+        static Func<Vector3, Vector3, Vector3> Rotation(RotateMode mode) => mode switch
         {
-            if (mode == RotateMode.FastBeyond360)
-            {
-                return null;
-            }
-            if (mode != RotateMode.Fast)
-            {
-                return (s, e) => new Vector3(s.x + e.x, s.y + e.y, s.z + e.z);
-            }
-            return (s, e) => new Vector3(s.x + Delta(s.x, e.x), s.y + Delta(s.y, e.y), s.z + Delta(s.z, e.z));
-        }
+            RotateMode.FastBeyond360 => null,
+            RotateMode.Fast => (s, e) => new Vector3(s.x + Delta(s.x, e.x), s.y + Delta(s.y, e.y), s.z + Delta(s.z, e.z)),
+            _ => (s, e) => new Vector3(s.x + e.x, s.y + e.y, s.z + e.z),
+        };
 
         // Shortest signed turn from a to b, in [-180, 180).
         static float Delta(float a, float b) => ((b - a) % 360f + 540f) % 360f - 180f;
@@ -84,12 +78,13 @@ namespace DG.Tweening
         public static Tweener DOText(this Text target, string endValue, float duration, bool richTextEnabled = true,
             ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
         {
+            const string upper = "ABCDEFGHIJKLMNOPQRSTUVWXYZ", lower = "abcdefghijklmnopqrstuvwxyz", digits = "0123456789";
             string chars = scrambleMode switch
             {
-                ScrambleMode.All => "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789",
-                ScrambleMode.Uppercase => "ABCDEFGHIJKLMNOPQRSTUVWXYZ",
-                ScrambleMode.Lowercase => "abcdefghijklmnopqrstuvwxyz",
-                ScrambleMode.Numerals => "0123456789",
+                ScrambleMode.All => upper + lower + digits,
+                ScrambleMode.Uppercase => upper,
+                ScrambleMode.Lowercase => lower,
+                ScrambleMode.Numerals => digits,
                 ScrambleMode.Custom => string.IsNullOrEmpty(scrambleChars) ? null : scrambleChars,
                 _ => null,
             };
