@@ -44,15 +44,10 @@ namespace Spine.Unity
         SkeletonData skeletonData;
         AnimationStateData stateData;
 
-        public bool IsLoaded
-        {
-            get { return skeletonData != null; }
-        }
+        public bool IsLoaded => skeletonData != null;
 
-        public static SkeletonDataAsset CreateRuntimeInstance(TextAsset skeletonDataFile, AtlasAssetBase atlasAsset, bool initialize, float scale = 0.01f)
-        {
-            return CreateRuntimeInstance(skeletonDataFile, new[] { atlasAsset }, initialize, scale);
-        }
+        public static SkeletonDataAsset CreateRuntimeInstance(TextAsset skeletonDataFile, AtlasAssetBase atlasAsset, bool initialize, float scale = 0.01f) =>
+            CreateRuntimeInstance(skeletonDataFile, new[] { atlasAsset }, initialize, scale);
 
         public static SkeletonDataAsset CreateRuntimeInstance(TextAsset skeletonDataFile, AtlasAssetBase[] atlasAssets, bool initialize, float scale = 0.01f)
         {
@@ -64,11 +59,7 @@ namespace Spine.Unity
             return asset;
         }
 
-        public void Clear()
-        {
-            skeletonData = null;
-            stateData = null;
-        }
+        public void Clear() => (skeletonData, stateData) = (null, null);
 
         public SkeletonData GetSkeletonData(bool quiet)
         {

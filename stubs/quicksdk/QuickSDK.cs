@@ -56,26 +56,15 @@ namespace quicksdk
         static QuickSDK instance;
         QuickSDKListener listener;
 
-        public static QuickSDK getInstance()
-        {
-            return instance ?? (instance = new QuickSDK());
-        }
+        public static QuickSDK getInstance() => instance ?? (instance = new QuickSDK());
 
-        public void setListener(QuickSDKListener listener)
-        {
-            this.listener = listener;
-        }
+        public void setListener(QuickSDKListener listener) => this.listener = listener;
 
         // The listener, or null (with a warning) when none is set or it was destroyed.
         QuickSDKListener To(string call)
         {
-            Debug.Log("QuickSDK." + call);
-            if (listener == null)
-            {
-                Debug.LogWarning("QuickSDK." + call + ": no listener");
-                return null;
-            }
-            return listener;
+            Debug.Log("QuickSDK." + call + (listener == null ? ": no listener" : ""));
+            return listener == null ? null : listener;
         }
 
         public void init()
@@ -95,20 +84,11 @@ namespace quicksdk
             To("logout")?.onLogoutSuccess();
         }
 
-        public void createRole(GameRoleInfo role)
-        {
-            Debug.Log("QuickSDK.createRole " + role.gameRoleID + " " + role.gameRoleName);
-        }
+        public void createRole(GameRoleInfo role) => To("createRole " + role.gameRoleID);
 
-        public void enterGame(GameRoleInfo role)
-        {
-            Debug.Log("QuickSDK.enterGame " + role.gameRoleID + " " + role.gameRoleName);
-        }
+        public void enterGame(GameRoleInfo role) => To("enterGame " + role.gameRoleID);
 
-        public void updateRole(GameRoleInfo role)
-        {
-            Debug.Log("QuickSDK.updateRole " + role.gameRoleID + " level " + role.gameRoleLevel);
-        }
+        public void updateRole(GameRoleInfo role) => To("updateRole " + role.gameRoleID + " level " + role.gameRoleLevel);
 
         // No billing service here: every order answers unpaid.
         public void pay(OrderInfo order, GameRoleInfo role)
@@ -121,19 +101,10 @@ namespace quicksdk
             To("exit")?.onExitSuccess();
         }
 
-        public void exitGame()
-        {
-            Application.Quit();
-        }
+        public void exitGame() => Application.Quit();
 
-        public bool isChannelHasExitDialog()
-        {
-            return false;
-        }
+        public bool isChannelHasExitDialog() => false;
 
-        public string getConfigValue(string key)
-        {
-            return null;
-        }
+        public string getConfigValue(string key) => null;
     }
 }
