@@ -239,6 +239,7 @@ namespace DG.Tweening
         {
             if (runner == null)
             {
+                Clear(runner); // tweens of a destroyed runner go with it
                 runner = new GameObject("[DOTween]").AddComponent<DOTweenComponent>();
             }
             tweens.Add(t);
