@@ -55,32 +55,15 @@ public static partial class LuaDLL
         pos = l.AbsIndex(pos);
         switch (l.Type(pos))
         {
-            case LuaType.Nil:
-            case LuaType.None:
-                w.WriteNullValue();
-                break;
-            case LuaType.LightUserData when l.ToUserData(pos) == IntPtr.Zero:
-                w.WriteNullValue();
-                break;
-            case LuaType.Boolean:
-                w.WriteBooleanValue(l.ToBoolean(pos));
-                break;
-            case LuaType.Number:
-                if (l.IsInteger(pos))
-                    w.WriteNumberValue(l.ToInteger(pos));
-                else
-                    w.WriteNumberValue(l.ToNumber(pos));
-                break;
-            case LuaType.String:
-                w.WriteStringValue(ToLua.ToStr(l, pos));
-                break;
-            case LuaType.Table:
-                if (depth > 1000)
-                    throw new LuaException("Cannot serialise, excessive nesting (1001)");
-                WriteTable(l, w, pos, depth + 1);
-                break;
-            default:
-                throw new LuaException("Cannot serialise " + l.TypeName(l.Type(pos)) + ": type not supported");
+            case LuaType.Nil or LuaType.None: w.WriteNullValue(); break;
+            case LuaType.LightUserData when l.ToUserData(pos) == IntPtr.Zero: w.WriteNullValue(); break;
+            case LuaType.Boolean: w.WriteBooleanValue(l.ToBoolean(pos)); break;
+            case LuaType.Number when l.IsInteger(pos): w.WriteNumberValue(l.ToInteger(pos)); break;
+            case LuaType.Number: w.WriteNumberValue(l.ToNumber(pos)); break;
+            case LuaType.String: w.WriteStringValue(ToLua.ToStr(l, pos)); break;
+            case LuaType.Table when depth > 1000: throw new LuaException("Cannot serialise, excessive nesting (1001)");
+            case LuaType.Table: WriteTable(l, w, pos, depth + 1); break;
+            default: throw new LuaException("Cannot serialise " + l.TypeName(l.Type(pos)) + ": type not supported");
         }
     }
 
@@ -172,22 +155,12 @@ public static partial class LuaDLL
                     l.RawSetInteger(-2, ++i);
                 }
                 break;
-            case JsonValueKind.String:
-                l.PushBuffer(Encoding.UTF8.GetBytes(e.GetString()));
-                break;
-            case JsonValueKind.Number:
-                if (e.TryGetInt64(out long n))
-                    l.PushInteger(n);
-                else
-                    l.PushNumber(e.GetDouble());
-                break;
-            case JsonValueKind.True:
-            case JsonValueKind.False:
-                l.PushBoolean(e.ValueKind == JsonValueKind.True);
-                break;
-            default:
-                l.PushLightUserData(IntPtr.Zero);
-                break;
+            case JsonValueKind.String: l.PushBuffer(Encoding.UTF8.GetBytes(e.GetString())); break;
+            case JsonValueKind.Number when e.TryGetInt64(out long n): l.PushInteger(n); break;
+            case JsonValueKind.Number: l.PushNumber(e.GetDouble()); break;
+            case JsonValueKind.True: l.PushBoolean(true); break;
+            case JsonValueKind.False: l.PushBoolean(false); break;
+            default: l.PushLightUserData(IntPtr.Zero); break;
         }
     }
 }
