@@ -41,29 +41,28 @@ public class LuaFunction : LuaBaseRef
     public object[] Call(params object[] args)
     {
         Lua l = Alive();
-        args = args ?? new object[0];
+        args = args ?? new object[] { null };
         l.CheckStack(args.Length + 4);
         int top = l.GetTop();
-        Push(l);
-        foreach (object a in args)
-            ToLua.PushVar(l, a);
+        try
+        {
+            Push(l);
+            foreach (object a in args)
+                ToLua.PushVar(l, a);
+        }
+        catch
+        {
+            l.SetTop(top);
+            throw;
+        }
         return state.PCall(args.Length, top);
     }
 
-    public object[] Call<T1>(T1 a1)
-    {
-        return Call(new object[] { a1 });
-    }
+    public object[] Call<T1>(T1 a1) => Call(new object[] { a1 })
 
-    public object[] Call<T1, T2>(T1 a1, T2 a2)
-    {
-        return Call(new object[] { a1, a2 });
-    }
+    public object[] Call<T1, T2>(T1 a1, T2 a2) => Call(new object[] { a1, a2 })
 
-    public object[] Call<T1, T2, T3>(T1 a1, T2 a2, T3 a3)
-    {
-        return Call(new object[] { a1, a2, a3 });
-    }
+    public object[] Call<T1, T2, T3>(T1 a1, T2 a2, T3 a3) => Call(new object[] { a1, a2, a3 })
 }
 
 public class LuaTable : LuaBaseRef
