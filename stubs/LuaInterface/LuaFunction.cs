@@ -58,11 +58,11 @@ public class LuaFunction : LuaBaseRef
         return state.PCall(args.Length, top);
     }
 
-    public object[] Call<T1>(T1 a1) => Call(new object[] { a1 })
+    public object[] Call<T1>(T1 a1) => Call(new object[] { a1 });
 
-    public object[] Call<T1, T2>(T1 a1, T2 a2) => Call(new object[] { a1, a2 })
+    public object[] Call<T1, T2>(T1 a1, T2 a2) => Call(new object[] { a1, a2 });
 
-    public object[] Call<T1, T2, T3>(T1 a1, T2 a2, T3 a3) => Call(new object[] { a1, a2, a3 })
+    public object[] Call<T1, T2, T3>(T1 a1, T2 a2, T3 a3) => Call(new object[] { a1, a2, a3 });
 }
 
 public class LuaTable : LuaBaseRef
