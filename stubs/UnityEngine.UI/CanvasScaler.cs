@@ -15,22 +15,13 @@ namespace UnityEngine.UI
             ConstantPhysicalSize,
         }
 
-        public enum ScreenMatchMode
-        {
-            MatchWidthOrHeight = 0,
-            Expand = 1,
-            Shrink = 2,
-        }
-
         [SerializeField] private ScaleMode m_UiScaleMode = ScaleMode.ScaleWithScreenSize;
         [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(720, 1280);
-        [SerializeField] private ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         [SerializeField] private float m_MatchWidthOrHeight = 0;
         [SerializeField] private float m_ScaleFactor = 1;
 
         public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; Handle(); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; Handle(); } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; Handle(); } }
         public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; Handle(); } }
         // ConstantPixelSize's factor; in ScaleWithScreenSize it reads back the computed factor.
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
@@ -57,19 +48,7 @@ namespace UnityEngine.UI
             {
                 float lw = Mathf.Log(w / m_ReferenceResolution.x, 2);
                 float lh = Mathf.Log(h / m_ReferenceResolution.y, 2);
-                float s;
-                if (m_ScreenMatchMode == ScreenMatchMode.Expand)
-                {
-                    s = Mathf.Min(lw, lh);
-                }
-                else if (m_ScreenMatchMode == ScreenMatchMode.Shrink)
-                {
-                    s = Mathf.Max(lw, lh);
-                }
-                else
-                {
-                    s = Mathf.Lerp(lw, lh, m_MatchWidthOrHeight);
-                }
+                float s = Mathf.Lerp(lw, lh, m_MatchWidthOrHeight);
                 m_ScaleFactor = Mathf.Pow(2, s);
             }
             rt.anchorMin = Vector2.zero;

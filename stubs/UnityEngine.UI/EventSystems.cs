@@ -36,9 +36,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
@@ -57,10 +54,7 @@ namespace UnityEngine.EventSystems
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;
-        public int clickCount;
         public InputButton button;
-        public GameObject pointerPress;
-        public GameObject pointerDrag;
     }
 
     public interface IEventSystemHandler

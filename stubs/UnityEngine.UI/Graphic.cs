@@ -9,7 +9,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        public bool raycastTarget = true;
         private RectTransform m_RectTransform;
 
         public virtual Color color
@@ -102,7 +101,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
@@ -118,7 +116,6 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         public int fontSize = 14;
         public float lineSpacing = 1;
-        public bool supportRichText = true;
 
         public virtual string text
         {

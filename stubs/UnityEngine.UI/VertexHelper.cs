@@ -10,11 +10,10 @@ namespace UnityEngine.UI
     public struct UIVertex
     {
         public Vector3 position;
-        public Vector3 normal;
         public Color32 color;
         public Vector2 uv0;
 
-        public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, normal = new Vector3(0, 0, -1), color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero };
+        public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero };
     }
 
     public class VertexHelper : IDisposable
@@ -43,15 +42,6 @@ namespace UnityEngine.UI
 
         public void AddVert(UIVertex v)
         {
-            verts.Add(v);
-        }
-
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-        {
-            var v = UIVertex.simpleVert;
-            v.position = position;
-            v.color = color;
-            v.uv0 = uv0;
             verts.Add(v);
         }
 
