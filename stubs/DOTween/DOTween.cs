@@ -231,7 +231,8 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        public static Ease defaultEaseType = Ease.OutQuad;
+        // The game's DOTween settings asset is not here; its tweens without SetEase run linear.
+        public static Ease defaultEaseType = Ease.Linear;
         static readonly List<Tween> tweens = new List<Tween>();
         static DOTweenComponent runner;
 
