@@ -107,8 +107,37 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !CanSerialize(f.FieldType)) continue;
+                    if (!Serialized(f)) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map));
+                }
+            }
+        }
+
+        private static bool Serialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && CanSerialize(f.FieldType);
+        }
+
+        // As Unity's serialisation leaves them on a new component: no serialisable class field,
+        // array or list is null (nested classes filled too, to a small depth).
+        internal static void FillSerialized(object o, int depth)
+        {
+            for (Type t = o.GetType(); depth < 8 && t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (!Serialized(f) || f.GetValue(o) != null || ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft)) continue;
+                    if (ft.IsArray)
+                    {
+                        f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (!ft.IsAbstract && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        var v = Activator.CreateInstance(ft, true);
+                        if (!(v is IList)) FillSerialized(v, depth + 1);
+                        f.SetValue(o, v);
+                    }
                 }
             }
         }
@@ -182,6 +211,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
             var c = (Component)Activator.CreateInstance(type, true);
+            FillSerialized(c, 0);
             Attach(c);
             if (c is MonoBehaviour mb) Player.Refresh(mb);
             return c;
