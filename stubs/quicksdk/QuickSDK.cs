@@ -84,16 +84,21 @@ namespace quicksdk
             To("logout")?.onLogoutSuccess();
         }
 
-        public void createRole(GameRoleInfo role) => To("createRole " + role.gameRoleID);
+        // Role reports only log the role they got, one field a comma.
+        static string Text(GameRoleInfo r) => string.Join(",", r.gameRoleID, r.gameRoleName, r.gameRoleLevel, r.vipLevel, r.gameRoleBalance,
+            r.partyName, r.serverID, r.serverName, r.roleCreateTime, r.gameRoleGender, r.gameRolePower);
 
-        public void enterGame(GameRoleInfo role) => To("enterGame " + role.gameRoleID);
+        public void createRole(GameRoleInfo role) => To("createRole " + Text(role));
 
-        public void updateRole(GameRoleInfo role) => To("updateRole " + role.gameRoleID + " level " + role.gameRoleLevel);
+        public void enterGame(GameRoleInfo role) => To("enterGame " + Text(role));
+
+        public void updateRole(GameRoleInfo role) => To("updateRole " + Text(role));
 
         // No billing service here: every order answers unpaid.
         public void pay(OrderInfo order, GameRoleInfo role)
         {
-            To("pay " + order.cpOrderID + " (unpaid)")?.onPayFailed(new PayResult { orderId = "", cpOrderId = order.cpOrderID, extraMessage = order.extrasParams });
+            To("pay " + order.cpOrderID + " " + order.goodsID + " " + order.goodsDesc + " " + order.extrasParams + " " + order.count + "x" + order.price
+                + "=" + order.amount + " " + Text(role) + " (unpaid)")?.onPayFailed(new PayResult { orderId = "", cpOrderId = order.cpOrderID, extraMessage = order.extrasParams });
         }
 
         public void exit()
