@@ -1,417 +1,308 @@
 // Stand-in for UnityEngine (Unity engine): Object, GameObject, Component, Behaviour, MonoBehaviour,
-// Instantiate/Destroy, attributes. Not the real engine.
+// Instantiate/Destroy, coroutine handles, attributes. Not the real engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class Object
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+    private static int nextId;
+    private readonly int id = ++nextId;
+    internal bool destroyed;
+    internal string m_Name = "";
 
-    public class Object
+    public string name
     {
-        private static int nextId;
-        private readonly int id = ++nextId;
-        internal bool destroyed;
-        internal string m_Name = "";
-        public HideFlags hideFlags;
+        get => this is Component c && c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name;
+        set { if (this is Component c && c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
+    }
 
-        public string name
+    public int GetInstanceID() => id;
+    public override int GetHashCode() => id;
+    public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
+    public override bool Equals(object other) => (other == null || other is Object) && this == (Object)other;
+
+    // Unity's null: a destroyed object compares equal to null.
+    internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
+    public static bool operator ==(Object a, Object b) { bool x = Alive(a), y = Alive(b); return x && y ? ReferenceEquals(a, b) : x == y; }
+    public static bool operator !=(Object a, Object b) => !(a == b);
+    public static implicit operator bool(Object o) => Alive(o);
+
+    // Destroy happens at the end of the current (or next) Player.Frame.
+    public static void Destroy(Object obj) { if (Alive(obj)) Player.destroys.Add(obj); }
+    public static void DestroyImmediate(Object obj) { if (Alive(obj)) obj.DestroyNow(); }
+    internal virtual void DestroyNow() => destroyed = true;
+    internal virtual Object CloneAsset() => (Object)MemberwiseClone();
+
+    public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null, true);
+    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate(original, parent, false);
+
+    // A GameObject (or a component's) is cloned with its hierarchy, references inside it remapped;
+    // other objects are copied memberwise.
+    public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+    {
+        if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+        GameObject go = original as GameObject ?? (original as Component)?.gameObject;
+        if (go == null)
         {
-            get { var c = this as Component; return c != null && c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name; }
-            set { var c = this as Component; if (c != null && c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
+            var a = original.CloneAsset();
+            a.m_Name = original.m_Name + "(Clone)";
+            return a;
         }
-
-        public int GetInstanceID() { return id; }
-        public override int GetHashCode() { return id; }
-        public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
-        public override bool Equals(object other) { return (other == null || other is Object) && this == (Object)other; }
-
-        internal static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
-        public static bool operator ==(Object a, Object b) { bool x = Alive(a), y = Alive(b); return x && y ? ReferenceEquals(a, b) : x == y; }
-        public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return Alive(o); }
-
-        // Destroy happens at the end of the current (or next) Player.Frame, as in Unity.
-        public static void Destroy(Object obj) { Destroy(obj, 0); }
-        public static void Destroy(Object obj, float t) { if (Alive(obj)) Player.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) obj.DestroyNow(); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
-        internal virtual void DestroyNow() { destroyed = true; }
-        internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
-
-        public static T FindObjectOfType<T>() where T : Object
+        var map = new Dictionary<Object, Object>();
+        GameObject clone = go.CloneTree(map);
+        foreach (var kv in map)
         {
-            foreach (var r in Player.roots.ToArray())
-            {
-                var c = r.gameObject.GetComponentInChildren(typeof(T), false);
-                if (c != null) return c as T;
-            }
-            return null;
+            if (kv.Key is Transform st) ((Transform)kv.Value).CopyFrom(st);
+            else if (kv.Key is Component c) Serializer.Copy(c, kv.Value, map);
         }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null, true); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static Object Instantiate(Object original) { return Instantiate(original, null, true); }
-        public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-
-        // Clones a GameObject hierarchy (or a component's), remapping references inside it; other
-        // objects (assets) are copied memberwise.
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        clone.m_Name = go.m_Name + "(Clone)";
+        Transform t = clone.transform;
+        if (parent == null || instantiateInWorldSpace)
         {
-            if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject go = original as GameObject ?? (original as Component)?.gameObject;
-            if (go == null)
-            {
-                var a = original.CloneAsset();
-                a.m_Name = original.m_Name + "(Clone)";
-                return a;
-            }
-            var map = new Dictionary<Object, Object>();
-            GameObject clone = go.CloneTree(map);
-            foreach (var kv in map)
-            {
-                if (kv.Key is Component src) CopyFields(src, (Component)kv.Value, map);
-            }
-            clone.m_Name = go.m_Name + "(Clone)";
-            Transform t = clone.transform, ot = go.transform;
-            if (parent == null || instantiateInWorldSpace)
-            {
-                t.localPosition = ot.position;
-                t.localRotation = ot.rotation;
-            }
-            if (parent != null) t.SetParent(parent, instantiateInWorldSpace);
-            Player.Refresh(clone);
-            return map[original];
+            t.localPosition = go.transform.position;
+            t.localRotation = go.transform.rotation;
         }
+        if (parent != null) t.SetParent(parent, instantiateInWorldSpace);
+        Player.Refresh(clone);
+        return map[original];
+    }
+}
 
-        private static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
+// Unity serialisation as far as cloning needs it: public or [SerializeField] fields of
+// serialisable types, by value (arrays, lists, [Serializable] classes), with references to
+// UnityEngine objects remapped; and a serialised field is never left null.
+internal static class Serializer
+{
+    private static IEnumerable<FieldInfo> Fields(Type type)
+    {
+        for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
         {
-            if (src is Transform st)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                ((Transform)dst).CopyFrom(st);
-                return;
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && CanSerialize(f.FieldType)) yield return f;
             }
-            if (src is Behaviour sb) ((Behaviour)dst).m_Enabled = sb.m_Enabled;
-            CopySerialized(src, dst, map);
-        }
-
-        // Unity serialisation: public or [SerializeField] fields of serialisable types, by value
-        // (arrays, lists, [Serializable] classes), with UnityEngine.Object references remapped.
-        private static void CopySerialized(object src, object dst, Dictionary<Object, Object> map)
-        {
-            for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !CanSerialize(f.FieldType)) continue;
-                    f.SetValue(dst, Copy(f.GetValue(src), map));
-                }
-            }
-        }
-
-        private static bool CanSerialize(Type t)
-        {
-            if (t.IsArray) return t.GetArrayRank() == 1 && CanSerialize(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return CanSerialize(t.GetGenericArguments()[0]);
-            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-                || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System"));
-        }
-
-        private static object Copy(object v, Dictionary<Object, Object> map)
-        {
-            if (v == null || v is string || v.GetType().IsValueType) return v;
-            if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-            if (v is Array a)
-            {
-                var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map), i);
-                return n;
-            }
-            var r = Activator.CreateInstance(v.GetType(), true);
-            if (v is IList l)
-            {
-                foreach (var e in l) ((IList)r).Add(Copy(e, map));
-            }
-            else
-            {
-                CopySerialized(v, r, map);
-            }
-            return r;
         }
     }
 
-    public sealed class GameObject : Object
+    private static bool CanSerialize(Type t)
     {
-        internal readonly List<Component> components = new List<Component>();
-        internal bool m_Active = true;
+        if (t.IsArray) return t.GetArrayRank() == 1 && CanSerialize(t.GetElementType());
+        if (IsList(t)) return CanSerialize(t.GetGenericArguments()[0]);
+        return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsClass(t);
+    }
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name)
-        {
-            m_Name = name;
-            var t = new Transform();
-            Attach(t);
-            t.SetParentRaw(null);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var c in components) AddComponent(c);
-        }
-        private GameObject(string name, bool bare) { m_Name = name; }
+    private static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+    private static bool IsClass(Type t) => t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
 
-        public Transform transform { get { return components.Count > 0 ? components[0] as Transform : null; } }
-        public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return m_Active; } }
-        public bool activeInHierarchy { get { var p = transform?.m_Parent; return m_Active && !destroyed && (p == null || p.gameObject.activeInHierarchy); } }
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
+    internal static void Copy(object src, object dst, Dictionary<Object, Object> map)
+    {
+        if (dst is Behaviour b) b.m_Enabled = ((Behaviour)src).m_Enabled;
+        foreach (var f in Fields(src.GetType())) f.SetValue(dst, Value(f.GetValue(src), map));
+    }
 
-        public void SetActive(bool value)
+    private static object Value(object v, Dictionary<Object, Object> map)
+    {
+        if (v == null || v is string || v.GetType().IsValueType) return v;
+        if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+        if (v is Array a)
         {
-            if (m_Active == value) return;
-            m_Active = value;
-            Player.Refresh(this);
-        }
-
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-        public Component AddComponent(Type type)
-        {
-            if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
-            var c = (Component)Activator.CreateInstance(type, true);
-            Attach(c);
-            if (c is MonoBehaviour mb) Player.Refresh(mb);
-            return c;
-        }
-
-        internal void Attach(Component c)
-        {
-            c.m_GameObject = this;
-            components.Add(c);
-            if (c is MonoBehaviour mb) Player.behaviours.Add(mb);
-        }
-
-        // AddComponent<RectTransform>() replaces the Transform in place, keeping parent, children,
-        // sibling index and local position.
-        private Component ReplaceTransform(Type type)
-        {
-            Transform old = transform;
-            if (old.GetType() == type) return old;
-            var n = (Transform)Activator.CreateInstance(type, true);
-            n.m_GameObject = this;
-            n.m_Parent = old.m_Parent;
-            n.children.AddRange(old.children);
-            foreach (var c in n.children) c.m_Parent = n;
-            var sib = old.Siblings;
-            sib[sib.IndexOf(old)] = n;
-            n.localRotation = old.localRotation;
-            n.localScale = old.localScale;
-            n.localPosition = old.localPosition;
-            components[0] = n;
-            old.destroyed = true;
+            var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+            for (int i = 0; i < a.Length; i++) n.SetValue(Value(a.GetValue(i), map), i);
             return n;
         }
+        var r = Activator.CreateInstance(v.GetType(), true);
+        if (v is IList l) foreach (var e in l) ((IList)r).Add(Value(e, map));
+        else Copy(v, r, map);
+        return r;
+    }
 
-        public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default(T); }
-        public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
-        public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
-        public Component[] GetComponents(Type type) { return components.FindAll(type.IsInstanceOfType).ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+    internal static void Fill(object obj, int depth = 0)
+    {
+        foreach (var f in Fields(obj.GetType()))
         {
-            foreach (var c in GetComponentsInChildren<Component>(includeInactive)) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            var l = new List<T>();
-            Collect(l, includeInactive);
-            return l.ToArray();
-        }
-        private void Collect<T>(List<T> l, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return;
-            l.AddRange(GetComponents<T>());
-            foreach (var c in transform.children) c.gameObject.Collect(l, includeInactive);
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.m_Parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
-
-        // Calls the named method (no argument, or one) on every MonoBehaviour here.
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value)
-        {
-            bool found = false;
-            foreach (var c in components.ToArray())
+            if (f.GetValue(obj) != null) continue;
+            Type t = f.FieldType;
+            if (t == typeof(string)) f.SetValue(obj, "");
+            else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+            else if (IsList(t) || (IsClass(t) && depth < 7 && t.GetConstructor(Type.EmptyTypes) != null))
             {
-                if (!(c is MonoBehaviour mb)) continue;
-                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    var m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                    if (m == null) continue;
-                    found = true;
-                    var ps = m.GetParameters().Length;
-                    Player.Invoke(mb, m, ps == 0 ? null : new object[] { value });
-                    break;
-                }
+                var v = Activator.CreateInstance(t, true);
+                if (!IsList(t)) Fill(v, depth + 1);
+                f.SetValue(obj, v);
             }
-            if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
+    }
+}
 
-        // Path search: "a/b/c" matches an object named a (a root with a leading '/'), then its
-        // descendants by name; a plain name matches any active object.
-        public static GameObject Find(string name)
+public sealed class GameObject : Object
+{
+    internal readonly List<Component> components = new List<Component>();
+    internal bool m_Active = true;
+
+    public GameObject() : this("New Game Object") { }
+    public GameObject(string name) : this(name, true) => Attach(new Transform()).SetParentRaw(null);
+    private GameObject(string name, bool bare) => m_Name = name;
+
+    public Transform transform => components.Count > 0 ? components[0] as Transform : null;
+    public bool activeSelf => m_Active;
+    public bool activeInHierarchy { get { var p = transform?.m_Parent; return m_Active && !destroyed && (p == null || p.gameObject.activeInHierarchy); } }
+
+    public void SetActive(bool value)
+    {
+        if (m_Active == value) return;
+        m_Active = value;
+        Player.Refresh(this);
+    }
+
+    public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+    public Component AddComponent(Type type)
+    {
+        if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
+        var c = Attach((Component)Activator.CreateInstance(type, true));
+        Serializer.Fill(c);
+        if (c is MonoBehaviour mb) Player.Refresh(mb);
+        return c;
+    }
+
+    internal T Attach<T>(T c) where T : Component
+    {
+        c.m_GameObject = this;
+        components.Add(c);
+        if (c is MonoBehaviour mb) Player.behaviours.Add(mb);
+        return c;
+    }
+
+    // AddComponent<RectTransform>() replaces the Transform in place (parent, children, sibling
+    // index and local position kept).
+    private Component ReplaceTransform(Type type)
+    {
+        Transform old = transform;
+        if (old.GetType() == type) return old;
+        var n = (Transform)Activator.CreateInstance(type, true);
+        n.m_GameObject = this;
+        n.m_Parent = old.m_Parent;
+        n.children.AddRange(old.children);
+        foreach (var c in n.children) c.m_Parent = n;
+        var sib = old.Siblings;
+        sib[sib.IndexOf(old)] = n;
+        n.CopyFrom(old);
+        n.localPosition = old.localPosition;
+        components[0] = n;
+        old.destroyed = true;
+        return n;
+    }
+
+    public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
+    public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
+
+    // "a/b/c": an active object named a (a root with a leading '/'), then descendants by name.
+    public static GameObject Find(string name)
+    {
+        bool fromRoot = name.StartsWith("/");
+        var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+        var all = new List<Transform>(Player.roots);
+        for (int i = 0; i < all.Count; i++)
         {
-            bool fromRoot = name.StartsWith("/");
-            var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-            var stack = new List<Transform>(Player.roots);
-            for (int i = 0; i < stack.Count; i++)
-            {
-                var t = stack[i];
-                if (!t.gameObject.activeInHierarchy) continue;
-                if (t.name == parts[0])
-                {
-                    var r = parts.Length == 1 ? t : t.Find(parts[1]);
-                    if (r != null && r.gameObject.activeInHierarchy) return r.gameObject;
-                }
-                if (!fromRoot) stack.AddRange(t.children);
-            }
-            return null;
+            var t = all[i];
+            if (!t.gameObject.activeInHierarchy) continue;
+            var r = t.name != parts[0] ? null : parts.Length == 1 ? t : t.Find(parts[1]);
+            if (r != null && r.gameObject.activeInHierarchy) return r.gameObject;
+            if (!fromRoot) all.AddRange(t.children);
         }
+        return null;
+    }
 
-        internal GameObject CloneTree(Dictionary<Object, Object> map)
+    internal GameObject CloneTree(Dictionary<Object, Object> map)
+    {
+        var g = new GameObject(m_Name, true) { m_Active = m_Active };
+        map[this] = g;
+        foreach (var c in components) map[c] = g.Attach((Component)Activator.CreateInstance(c.GetType(), true));
+        g.transform.SetParentRaw(null);
+        foreach (var child in transform.children) child.gameObject.CloneTree(map).transform.SetParentRaw(g.transform);
+        return g;
+    }
+
+    internal override void DestroyNow()
+    {
+        if (destroyed) return;
+        var comps = components.ToArray();
+        foreach (var c in comps) if (c is MonoBehaviour mb) Player.Disable(mb);
+        foreach (var c in comps) if (c is MonoBehaviour mb && mb.awoken) Player.Call(mb, "OnDestroy");
+        foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
+        transform.Detach();
+        foreach (var c in comps)
         {
-            var g = new GameObject(m_Name, true);
-            g.m_Active = m_Active;
-            g.tag = tag;
-            g.layer = layer;
-            map[this] = g;
-            foreach (var c in components)
-            {
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                g.Attach(n);
-                map[c] = n;
-            }
-            g.transform.SetParentRaw(null);
-            foreach (var child in transform.children)
-            {
-                child.gameObject.CloneTree(map).transform.SetParentRaw(g.transform);
-            }
-            return g;
+            c.destroyed = true;
+            if (c is MonoBehaviour mb) Player.behaviours.Remove(mb);
         }
+        destroyed = true;
+    }
+}
 
-        internal override void DestroyNow()
+public class Component : Object
+{
+    internal GameObject m_GameObject;
+    public GameObject gameObject => m_GameObject;
+    public Transform transform => m_GameObject?.transform;
+    public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+    public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+
+    internal override void DestroyNow()
+    {
+        if (destroyed || this is Transform) return;
+        if (this is MonoBehaviour mb)
         {
-            if (destroyed) return;
-            var comps = components.ToArray();
-            foreach (var c in comps) if (c is MonoBehaviour mb) Player.Disable(mb);
-            foreach (var c in comps) if (c is MonoBehaviour mb && mb.awoken) Player.Call(mb, "OnDestroy");
-            foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
-            transform.Detach();
-            foreach (var c in comps)
-            {
-                c.destroyed = true;
-                if (c is MonoBehaviour mb) Player.behaviours.Remove(mb);
-            }
-            destroyed = true;
+            Player.Disable(mb);
+            if (mb.awoken) Player.Call(mb, "OnDestroy");
+            Player.behaviours.Remove(mb);
         }
+        m_GameObject?.components.Remove(this);
+        destroyed = true;
     }
+}
 
-    public class Component : Object
+public class Behaviour : Component
+{
+    internal bool m_Enabled = true;
+    public bool enabled
     {
-        internal GameObject m_GameObject;
-        public GameObject gameObject { get { return m_GameObject; } }
-        public Transform transform { get { return m_GameObject?.transform; } }
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
-        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { m_GameObject.SendMessage(methodName, value); }
-
-        internal override void DestroyNow()
-        {
-            if (destroyed || this is Transform) return;
-            if (this is MonoBehaviour mb)
-            {
-                Player.Disable(mb);
-                if (mb.awoken) Player.Call(mb, "OnDestroy");
-                Player.behaviours.Remove(mb);
-            }
-            m_GameObject?.components.Remove(this);
-            destroyed = true;
-        }
+        get => m_Enabled;
+        set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour mb) Player.Refresh(mb); }
     }
+    public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+}
 
-    public class Behaviour : Component
-    {
-        internal bool m_Enabled = true;
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour mb) Player.Refresh(mb); }
-        }
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
-    }
+// Script callbacks (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) are found
+// by name and called by Player.
+public class MonoBehaviour : Behaviour
+{
+    internal bool awoken, isOn, started;
+    public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
+    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+    public void StopAllCoroutines() => Player.StopCoroutines(this);
+}
 
-    // Script callbacks (Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy) are
-    // found by name and called by Player.
-    public class MonoBehaviour : Behaviour
-    {
-        internal bool awoken, isOn, started;
+public class YieldInstruction { }
+public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { Player.StopCoroutines(this, routine); }
-        public void StopAllCoroutines() { Player.StopCoroutines(this, null); }
-        public static void print(object message) { Debug.Log(message); }
-    }
+public sealed class Coroutine : YieldInstruction
+{
+    internal MonoBehaviour owner;
+    internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+    internal object wait;
+    internal int frame;
+    internal bool done;
+}
 
-    public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class SerializeField : Attribute { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal object wait;
-        internal int frame;
-        internal float until;
-        internal bool done;
-    }
-
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName) { componentMenu = menuName; }
-        public AddComponentMenu(string menuName, int order) : this(menuName) { componentOrder = order; }
-        public string componentMenu { get; }
-        public int componentOrder { get; }
-    }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-    }
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class AddComponentMenu : Attribute
+{
+    public AddComponentMenu(string menuName) { }
 }
