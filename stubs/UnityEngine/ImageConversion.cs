@@ -4,11 +4,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using StbImageSharp;
 using StbImageWriteSharp;
-using ReadComponents = StbImageSharp.ColorComponents;
-using WriteComponents = StbImageWriteSharp.ColorComponents;
 
 namespace UnityEngine;
 
@@ -23,7 +22,7 @@ public static class ImageConversion
         Encode(tex, false, (w, d, c, s) => w.WriteJpg(d, tex.width, tex.height, c, s, Mathf.Clamp(quality, 1, 100)));
 
     // 8-bit RGB(A) rows, top row first; RGB24 and JPG drop alpha.
-    private static byte[] Encode(Texture2D tex, bool keepAlpha, Action<ImageWriter, byte[], WriteComponents, Stream> write)
+    private static byte[] Encode(Texture2D tex, bool keepAlpha, Action<ImageWriter, byte[], StbImageWriteSharp.ColorComponents, Stream> write)
     {
         int n = keepAlpha && tex.format != TextureFormat.RGB24 ? 4 : 3, w = tex.width, h = tex.height;
         var px = tex.GetPixels();
@@ -31,13 +30,10 @@ public static class ImageConversion
         for (int i = 0; i < w * h; i++)
         {
             Color32 c = px[(h - 1 - i / w) * w + i % w];
-            data[i * n] = c.r;
-            data[i * n + 1] = c.g;
-            data[i * n + 2] = c.b;
-            if (n == 4) data[i * n + 3] = c.a;
+            new[] { c.r, c.g, c.b, c.a }.AsSpan(0, n).CopyTo(data.AsSpan(i * n));
         }
         var ms = new MemoryStream();
-        write(new ImageWriter(), data, n == 4 ? WriteComponents.RedGreenBlueAlpha : WriteComponents.RedGreenBlue, ms);
+        write(new ImageWriter(), data, n == 4 ? StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha : StbImageWriteSharp.ColorComponents.RedGreenBlue, ms);
         return ms.ToArray();
     }
 
@@ -48,47 +44,30 @@ public static class ImageConversion
         string chans = tex.format != TextureFormat.RGB24 ? "ABGR" : "BGR";
         int w = tex.width, h = tex.height, line = w * chans.Length * (asFloat ? 4 : 2);
         var px = tex.GetPixels();
-        var ms = new MemoryStream();
-        var bw = new BinaryWriter(ms);
-        bw.Write(ExrMagic);
-        bw.Write(2);
-        void Str(string s) { bw.Write(Encoding.ASCII.GetBytes(s)); bw.Write((byte)0); }
-        void Attr(string name, string type, int size, params object[] values)
+        var bw = new BinaryWriter(new MemoryStream());
+        byte[] Ints(params int[] v) => v.SelectMany(BitConverter.GetBytes).ToArray();
+        void Str(string s) => bw.Write(Encoding.ASCII.GetBytes(s + "\0"));
+        void Attr(string name, string type, byte[] value)
         {
-            Str(name);
-            Str(type);
-            bw.Write(size);
-            foreach (var v in values)
-            {
-                if (v is int i) bw.Write(i);
-                else if (v is float f) bw.Write(f);
-                else bw.Write((byte)v);
-            }
+            Str(name + "\0" + type);
+            bw.Write(value.Length);
+            bw.Write(value);
         }
-        Attr("channels", "chlist", chans.Length * 18 + 1);
-        foreach (char c in chans)
-        {
-            Str(c.ToString());
-            bw.Write(asFloat ? 2 : 1);
-            bw.Write(0);
-            bw.Write(1);
-            bw.Write(1);
-        }
+        bw.Write(Ints(ExrMagic, 2));
+        Attr("channels", "chlist", chans.SelectMany(c => Encoding.ASCII.GetBytes(c + "\0").Concat(Ints(asFloat ? 2 : 1, 0, 1, 1))).Append((byte)0).ToArray());
+        Attr("compression", "compression", new byte[1]);
+        Attr("dataWindow", "box2i", Ints(0, 0, w - 1, h - 1));
+        Attr("displayWindow", "box2i", Ints(0, 0, w - 1, h - 1));
+        Attr("lineOrder", "lineOrder", new byte[1]);
+        Attr("pixelAspectRatio", "float", BitConverter.GetBytes(1f));
+        Attr("screenWindowCenter", "v2f", new byte[8]);
+        Attr("screenWindowWidth", "float", BitConverter.GetBytes(1f));
         bw.Write((byte)0);
-        Attr("compression", "compression", 1, (byte)0);
-        Attr("dataWindow", "box2i", 16, 0, 0, w - 1, h - 1);
-        Attr("displayWindow", "box2i", 16, 0, 0, w - 1, h - 1);
-        Attr("lineOrder", "lineOrder", 1, (byte)0);
-        Attr("pixelAspectRatio", "float", 4, 1f);
-        Attr("screenWindowCenter", "v2f", 8, 0f, 0f);
-        Attr("screenWindowWidth", "float", 4, 1f);
-        bw.Write((byte)0);
-        long start = ms.Position + 8L * h;
+        long start = bw.BaseStream.Position + 8L * h;
         for (int y = 0; y < h; y++) bw.Write(start + y * (8L + line));
         for (int y = 0; y < h; y++)
         {
-            bw.Write(y);
-            bw.Write(line);
+            bw.Write(Ints(y, line));
             foreach (char c in chans)
             {
                 for (int x = 0; x < w; x++)
@@ -96,11 +75,11 @@ public static class ImageConversion
                     Color p = px[(h - 1 - y) * w + x];
                     float v = c == 'R' ? p.r : c == 'G' ? p.g : c == 'B' ? p.b : p.a;
                     if (asFloat) bw.Write(v);
-                    else bw.Write(BitConverter.HalfToUInt16Bits((Half)v));
+                    else bw.Write((Half)v);
                 }
             }
         }
-        return ms.ToArray();
+        return ((MemoryStream)bw.BaseStream).ToArray();
     }
 
     public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
@@ -112,14 +91,12 @@ public static class ImageConversion
         try
         {
             if (BitConverter.ToInt32(data, 0) == ExrMagic) return ReadExr(tex, data);
-            var img = ImageResult.FromMemory(data, ReadComponents.RedGreenBlueAlpha);
+            var img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
             int w = img.Width, h = img.Height;
             var px = new Color[w * h];
-            for (int i = 0; i < w * h; i++)
-            {
-                px[(h - 1 - i / w) * w + i % w] = new Color32(img.Data[i * 4], img.Data[i * 4 + 1], img.Data[i * 4 + 2], img.Data[i * 4 + 3]);
-            }
-            bool alpha = img.SourceComp == ReadComponents.GreyAlpha || img.SourceComp == ReadComponents.RedGreenBlueAlpha;
+            var d = img.Data;
+            for (int i = 0; i < w * h; i++) px[(h - 1 - i / w) * w + i % w] = new Color32(d[i * 4], d[i * 4 + 1], d[i * 4 + 2], d[i * 4 + 3]);
+            bool alpha = img.SourceComp == StbImageSharp.ColorComponents.GreyAlpha || img.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha;
             tex.Init(w, h, alpha ? TextureFormat.RGBA32 : TextureFormat.RGB24);
             tex.SetPixels(px);
             return true;
@@ -143,12 +120,9 @@ public static class ImageConversion
         {
             Str();
             long end = br.ReadInt32() + br.BaseStream.Position;
-            if (name == "channels")
-            {
-                for (string c; (c = Str()) != ""; br.ReadBytes(12)) chans.Add((c, br.ReadInt32()));
-            }
-            else if (name == "compression") comp = br.ReadByte();
-            else if (name == "dataWindow") (x0, y0, x1, y1) = (br.ReadInt32(), br.ReadInt32(), br.ReadInt32(), br.ReadInt32());
+            if (name == "channels") for (string c; (c = Str()) != ""; br.ReadBytes(12)) chans.Add((c, br.ReadInt32()));
+            if (name == "compression") comp = br.ReadByte();
+            if (name == "dataWindow") (x0, y0, x1, y1) = (br.ReadInt32(), br.ReadInt32(), br.ReadInt32(), br.ReadInt32());
             br.BaseStream.Position = end;
         }
         int w = x1 - x0 + 1, h = y1 - y0 + 1;
@@ -164,7 +138,7 @@ public static class ImageConversion
             {
                 for (int x = 0; x < w; x++)
                 {
-                    float v = c.type == 2 ? br.ReadSingle() : c.type == 1 ? (float)BitConverter.UInt16BitsToHalf(br.ReadUInt16()) : br.ReadUInt32();
+                    float v = c.type == 2 ? br.ReadSingle() : c.type == 1 ? (float)br.ReadHalf() : br.ReadUInt32();
                     ref Color p = ref px[(h - 1 - y) * w + x];
                     if (c.name == "R" || c.name == "Y") p.r = v;
                     if (c.name == "G" || c.name == "Y") p.g = v;

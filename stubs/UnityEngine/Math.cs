@@ -113,7 +113,6 @@ public struct Quaternion
         Vector3 t = 2 * Vector3.Cross(u, v);
         return v + q.w * t + Vector3.Cross(u, t);
     }
-    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
 }
 
 public struct Rect
@@ -127,7 +126,6 @@ public struct Rect
     public float xMax => Math.Max(x, x + width);
     public float yMax => Math.Max(y, y + height);
     public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
-    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 }
 
 // The sides are floats here: UIList adds them to float sizes in place.
@@ -160,5 +158,4 @@ public struct Color32
     private static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
     public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
     public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-    public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
 }

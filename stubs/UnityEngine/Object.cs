@@ -9,8 +9,6 @@ namespace UnityEngine;
 
 public class Object
 {
-    private static int nextId;
-    private readonly int id = ++nextId;
     internal bool destroyed;
     internal string m_Name = "";
 
@@ -20,8 +18,6 @@ public class Object
         set { if (this is Component c && c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
     }
 
-    public int GetInstanceID() => id;
-    public override int GetHashCode() => id;
     public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
     public override bool Equals(object other) => (other == null || other is Object) && this == (Object)other;
 
@@ -79,24 +75,20 @@ internal static class Serializer
 {
     private static IEnumerable<FieldInfo> Fields(Type type)
     {
-        for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+        for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && CanSerialize(f.FieldType)) yield return f;
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Can(f.FieldType)) yield return f;
             }
         }
     }
 
-    private static bool CanSerialize(Type t)
-    {
-        if (t.IsArray) return t.GetArrayRank() == 1 && CanSerialize(t.GetElementType());
-        if (IsList(t)) return CanSerialize(t.GetGenericArguments()[0]);
-        return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsClass(t);
-    }
-
+    private static bool Can(Type t) => t.IsArray ? t.GetArrayRank() == 1 && Can(t.GetElementType()) : IsList(t) ? Can(t.GetGenericArguments()[0])
+        : t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsClass(t);
     private static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-    private static bool IsClass(Type t) => t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
+    private static bool IsClass(Type t) => t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
+        && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null;
 
     internal static void Copy(object src, object dst, Dictionary<Object, Object> map)
     {
@@ -114,7 +106,7 @@ internal static class Serializer
             for (int i = 0; i < a.Length; i++) n.SetValue(Value(a.GetValue(i), map), i);
             return n;
         }
-        var r = Activator.CreateInstance(v.GetType(), true);
+        var r = Activator.CreateInstance(v.GetType());
         if (v is IList l) foreach (var e in l) ((IList)r).Add(Value(e, map));
         else Copy(v, r, map);
         return r;
@@ -124,16 +116,11 @@ internal static class Serializer
     {
         foreach (var f in Fields(obj.GetType()))
         {
-            if (f.GetValue(obj) != null) continue;
             Type t = f.FieldType;
-            if (t == typeof(string)) f.SetValue(obj, "");
-            else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
-            else if (IsList(t) || (IsClass(t) && depth < 7 && t.GetConstructor(Type.EmptyTypes) != null))
-            {
-                var v = Activator.CreateInstance(t, true);
-                if (!IsList(t)) Fill(v, depth + 1);
-                f.SetValue(obj, v);
-            }
+            if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || depth > 7) continue;
+            var v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t);
+            if (IsClass(t)) Fill(v, depth + 1);
+            f.SetValue(obj, v);
         }
     }
 }
@@ -199,10 +186,9 @@ public sealed class GameObject : Object
     public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
     public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 
-    // "a/b/c": an active object named a (a root with a leading '/'), then descendants by name.
+    // "a/b/c": an active object named a, then its descendants by name.
     public static GameObject Find(string name)
     {
-        bool fromRoot = name.StartsWith("/");
         var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
         var all = new List<Transform>(Player.roots);
         for (int i = 0; i < all.Count; i++)
@@ -211,7 +197,7 @@ public sealed class GameObject : Object
             if (!t.gameObject.activeInHierarchy) continue;
             var r = t.name != parts[0] ? null : parts.Length == 1 ? t : t.Find(parts[1]);
             if (r != null && r.gameObject.activeInHierarchy) return r.gameObject;
-            if (!fromRoot) all.AddRange(t.children);
+            all.AddRange(t.children);
         }
         return null;
     }
@@ -229,17 +215,10 @@ public sealed class GameObject : Object
     internal override void DestroyNow()
     {
         if (destroyed) return;
-        var comps = components.ToArray();
-        foreach (var c in comps) if (c is MonoBehaviour mb) Player.Disable(mb);
-        foreach (var c in comps) if (c is MonoBehaviour mb && mb.awoken) Player.Call(mb, "OnDestroy");
+        foreach (var c in components.ToArray()) c.DestroyNow();
         foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
         transform.Detach();
-        foreach (var c in comps)
-        {
-            c.destroyed = true;
-            if (c is MonoBehaviour mb) Player.behaviours.Remove(mb);
-        }
-        destroyed = true;
+        transform.destroyed = destroyed = true;
     }
 }
 
@@ -254,12 +233,7 @@ public class Component : Object
     internal override void DestroyNow()
     {
         if (destroyed || this is Transform) return;
-        if (this is MonoBehaviour mb)
-        {
-            Player.Disable(mb);
-            if (mb.awoken) Player.Call(mb, "OnDestroy");
-            Player.behaviours.Remove(mb);
-        }
+        if (this is MonoBehaviour mb) Player.Kill(mb);
         m_GameObject?.components.Remove(this);
         destroyed = true;
     }

@@ -108,6 +108,13 @@ public static class Player
         foreach (var t in go.transform.children.ToArray()) Refresh(t.gameObject);
     }
 
+    internal static void Kill(MonoBehaviour mb)
+    {
+        Disable(mb);
+        if (mb.awoken) Call(mb, "OnDestroy");
+        behaviours.Remove(mb);
+    }
+
     internal static void Disable(MonoBehaviour mb)
     {
         if (!mb.isOn) return;

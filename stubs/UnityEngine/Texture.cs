@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine;
 
-public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
+public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
 
 public class Texture : Object
 {
@@ -15,8 +15,8 @@ public class Texture : Object
     public int height => m_Height;
 }
 
-// Colours are stored rounded to the format: 8-bit formats to bytes (RGB24 reads alpha back as 1,
-// Alpha8 keeps only alpha), RGBAHalf to halves. Row 0 is the bottom row.
+// Colours are stored rounded to the format: 8-bit formats to bytes (RGB24 reads alpha back as 1),
+// RGBAHalf to halves. Row 0 is the bottom row.
 public sealed class Texture2D : Texture
 {
     public enum EXRFlags { None = 0, OutputAsFloat = 1, CompressZIP = 2, CompressRLE = 4, CompressPIZ = 8 }
@@ -28,7 +28,7 @@ public sealed class Texture2D : Texture
     public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
     public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => Init(width, height, textureFormat);
 
-    private long Bytes => (long)m_Width * m_Height * (format == TextureFormat.Alpha8 ? 1 : format == TextureFormat.RGB24 ? 3 : format == TextureFormat.RGBAHalf ? 8 : format == TextureFormat.RGBAFloat ? 16 : 4);
+    private long Bytes => (long)m_Width * m_Height * (format == TextureFormat.RGB24 ? 3 : format == TextureFormat.RGBAHalf ? 8 : format == TextureFormat.RGBAFloat ? 16 : 4);
 
     internal void Init(int w, int h, TextureFormat f)
     {
@@ -45,7 +45,6 @@ public sealed class Texture2D : Texture
         TextureFormat.RGBAFloat => c,
         TextureFormat.RGBAHalf => new Color(H(c.r), H(c.g), H(c.b), H(c.a)),
         TextureFormat.RGB24 => new Color(B(c.r), B(c.g), B(c.b), 1),
-        TextureFormat.Alpha8 => new Color(1, 1, 1, B(c.a)),
         _ => new Color(B(c.r), B(c.g), B(c.b), B(c.a)),
     };
 
