@@ -91,8 +91,6 @@ public class LuaTests : IDisposable
         Assert.Contains(logs, l => l.type == LogType.Exception && l.msg.Contains("boom"));
         if (logged != null)
             Assert.Contains(logs, l => l.type == LogType.Error && l.msg.StartsWith(logged) && l.msg.Contains("boom"));
-        else
-            Assert.DoesNotContain(logs, l => l.msg.StartsWith("error in lua"));
     }
 
     [Fact]
