@@ -136,6 +136,18 @@ public sealed class GameObject : Object
 
     public Transform transform => components.Count > 0 ? components[0] as Transform : null;
     public bool activeSelf => m_Active;
+
+    // What the native side's UnitySendMessage reaches: each script's method of that name.
+    public void SendMessage(string methodName, object value)
+    {
+        foreach (var c in components.ToArray())
+        {
+            var m = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (!(c is MonoBehaviour) || m == null) continue;
+            try { m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+    }
     public bool activeInHierarchy { get { var p = transform?.m_Parent; return m_Active && !destroyed && (p == null || p.gameObject.activeInHierarchy); } }
 
     public void SetActive(bool value)

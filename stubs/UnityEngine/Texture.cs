@@ -121,5 +121,8 @@ public class TextAsset : Object
     public override string ToString() => text;
 }
 
-public class ScriptableObject : Object { }
+public class ScriptableObject : Object
+{
+    public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
+}
 public class RuntimeAnimatorController : Object { }
