@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using LuaInterface;
@@ -38,19 +37,8 @@ public class LuaTests : IDisposable
     [Fact]
     public void PackedLoadReadsScriptsThroughGetBuffer()
     {
-        byte[] B(string s) => Encoding.UTF8.GetBytes(s);
-        var scripts = new Dictionary<string, byte[]>
-        {
-            ["luaMain.lua"] = B("found = require 'x' .. require 'a.b' .. require 't'\nok, missing = pcall(require, 'no.pe')\nticks = 0\nfunction update() ticks = ticks + 1 end"),
-            ["framework/x.lua"] = B("return 'x'"),
-            ["a/b.lua"] = B("return 'b'"),
-            ["framework/tolua/t.lua"] = B("return 't'"),
-        };
-        var ms = new MemoryStream();
-        new BinaryFormatter().Serialize(ms, scripts);
-        string dir = TestGame.folder(), persistent = Path.Combine(Path.GetTempPath(), "persistent");
-        File.WriteAllBytes(Path.Combine(dir, "_scripts"), Zipper.encode(ms.ToArray()));
-        File.WriteAllBytes(Path.Combine(dir, "_dependencies"), new ResourceManager().serializeDependencies());
+        string dir = TestGame.packedBuild("luaMain.lua", "found = require 'x' .. require 'a.b' .. require 't'\nok, missing = pcall(require, 'no.pe')\nticks = 0\nfunction update() ticks = ticks + 1 end",
+            "framework/x.lua", "return 'x'", "a/b.lua", "return 'b'", "framework/tolua/t.lua", "return 't'"), persistent = TestGame.persistent;
         File.Delete(Path.Combine(persistent, "files.txt"));
         Player.Reset();
         try

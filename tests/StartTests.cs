@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -12,18 +11,7 @@ using Xunit;
 
 public class StartTests
 {
-    private static readonly string persistent = Path.Combine(Path.GetTempPath(), "persistent");
-
-    private static string packedBuild(string luaMain)
-    {
-        var scripts = new Dictionary<string, byte[]> { { "luaMain.lua", Encoding.UTF8.GetBytes(luaMain) } };
-        var ms = new MemoryStream();
-        new BinaryFormatter().Serialize(ms, scripts);
-        string dir = TestGame.folder();
-        File.WriteAllBytes(dir + "/_scripts", Zipper.encode(ms.ToArray()));
-        File.WriteAllBytes(dir + "/_dependencies", new ResourceManager().serializeDependencies());
-        return dir;
-    }
+    private static readonly string persistent = TestGame.persistent;
 
     // Frames until the condition holds; the copies run on worker threads, so real time passes too.
     private static bool framesUntil(Func<bool> done, float dt = 0.05f)
@@ -71,7 +59,7 @@ public class StartTests
     [Fact]
     public void DeviceStartFadesSplashCopiesScriptsAndStartsPackedLua()
     {
-        string dir = packedBuild("function start() started = true end");
+        string dir = TestGame.packedBuild("luaMain.lua", "function start() started = true end");
         device(() =>
         {
             var cg = GameObject.Find("root/ui/imgSplashBg/imgSplash").GetComponent<CanvasGroup>();
@@ -118,7 +106,7 @@ public class StartTests
         File.WriteAllBytes(persistent + "/_logs.txt", new byte[4 * 1024 * 1024 + 1]);
         File.Delete(persistent + "/_traces.txt");
         Config.useTracer = true;
-        device(() => Assert.True(framesUntil(() => File.Exists(persistent + "/_traces.txt") && new FileInfo(persistent + "/_traces.txt").Length > 0)), "Android", packedBuild(""), persistent);
+        device(() => Assert.True(framesUntil(() => File.Exists(persistent + "/_traces.txt") && new FileInfo(persistent + "/_traces.txt").Length > 0)), "Android", TestGame.packedBuild("luaMain.lua", ""), persistent);
         Config.useTracer = false;
         Assert.True(new FileInfo(persistent + "/_logs.txt").Length < 4096);
         Assert.Matches(@"^_deserializeDependencies \d+\.\d{3}\r?\n$", File.ReadAllText(persistent + "/_traces.txt"));

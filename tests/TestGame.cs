@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using LuaInterface;
 using UnityEngine;
 
@@ -9,6 +12,8 @@ using UnityEngine;
 /// </summary>
 public static class TestGame
 {
+    public static readonly string persistent = Path.Combine(Path.GetTempPath(), "persistent");
+
     public static void frames(int n, float dt = 1 / 60f)
     {
         for (int i = 0; i != n; ++i)
@@ -48,5 +53,24 @@ public static class TestGame
         Config.luaPath = folder(files);
         frames(4);
         return GameData.root.GetComponent<LuaLooper>().luaState;
+    }
+
+    /// <summary>
+    /// A packed build in a new folder, as the device start reads it: _scripts holding the given
+    /// scripts (name, text pairs) and an empty _dependencies.
+    /// </summary>
+    public static string packedBuild(params string[] namesAndTexts)
+    {
+        var scripts = new Dictionary<string, byte[]>();
+        for (int i = 0; i + 1 < namesAndTexts.Length; i += 2)
+        {
+            scripts[namesAndTexts[i]] = Encoding.UTF8.GetBytes(namesAndTexts[i + 1]);
+        }
+        var ms = new MemoryStream();
+        new BinaryFormatter().Serialize(ms, scripts);
+        string dir = folder();
+        File.WriteAllBytes(dir + "/_scripts", Zipper.encode(ms.ToArray()));
+        File.WriteAllBytes(dir + "/_dependencies", new ResourceManager().serializeDependencies());
+        return dir;
     }
 }
