@@ -216,7 +216,7 @@ public class UITests
         var c = go.AddComponent<UIClicker>();
         Screen.width = 540;
         Screen.height = 960;
-        Input.mousePosition = new Vector3(270, 480);
+        Input.mousePosition = new Vector3(270, 480, 0);
         var t = lua.GetTable("C");
         ExecuteEvents.Execute(go, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
         Assert.Equal(0.0, t["n"]);
