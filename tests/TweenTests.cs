@@ -27,7 +27,8 @@ public class TweenTests
 
     static GameObject UI(string name, params Type[] types)
     {
-        var go = new GameObject(name, typeof(RectTransform));
+        var go = new GameObject(name);
+        go.AddComponent<RectTransform>();
         Array.ForEach(types, t => go.AddComponent(t));
         return go;
     }
