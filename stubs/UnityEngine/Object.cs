@@ -34,7 +34,6 @@ public class Object
     internal virtual Object CloneAsset() => (Object)MemberwiseClone();
 
     public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null, true);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate(original, parent, false);
 
     // A GameObject (or a component's) is cloned with its hierarchy, references inside it remapped;
     // other objects are copied memberwise.
@@ -130,7 +129,6 @@ public sealed class GameObject : Object
     internal readonly List<Component> components = new List<Component>();
     internal bool m_Active = true;
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, true) => Attach(new Transform()).SetParentRaw(null);
     private GameObject(string name, bool bare) => m_Name = name;
 
@@ -268,8 +266,6 @@ public class MonoBehaviour : Behaviour
 {
     internal bool awoken, isOn, started;
     public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
-    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-    public void StopAllCoroutines() => Player.StopCoroutines(this);
 }
 
 public class YieldInstruction { }

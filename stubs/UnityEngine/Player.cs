@@ -136,8 +136,6 @@ public static class Player
         return co;
     }
 
-    internal static void StopCoroutines(MonoBehaviour owner) { foreach (var co in coroutines) if (co.owner == owner) co.done = true; }
-
     // A coroutine stops when its owner is destroyed or its object deactivated.
     private static void StepCoroutines(bool endOfFrame)
     {

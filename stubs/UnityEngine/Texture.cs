@@ -104,11 +104,9 @@ public sealed class Sprite : Object
 {
     public Texture2D texture { get; private set; }
     public Rect rect { get; private set; }
-    // In pixels from the rect's bottom-left corner, as Unity reports it.
-    public Vector2 pivot { get; private set; }
 
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-        new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), m_Name = texture?.name ?? "" };
+        new Sprite { texture = texture, rect = rect, m_Name = texture?.name ?? "" };
 }
 
 public class TextAsset : Object
@@ -116,7 +114,6 @@ public class TextAsset : Object
     private readonly byte[] data;
     public TextAsset(string text) => data = Encoding.UTF8.GetBytes(text ?? "");
     internal TextAsset(string name, byte[] bytes) => (m_Name, data) = (name, bytes);
-    public byte[] bytes => data;
     public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
     public override string ToString() => text;
 }

@@ -37,10 +37,9 @@ public class Transform : Component
         m_Scale = o.m_Scale;
     }
 
-    public Transform parent { get => m_Parent; set => SetParent(value, true); }
+    public Transform parent => m_Parent;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
-    public int GetSiblingIndex() => Siblings.IndexOf(this);
 
     public void SetAsLastSibling()
     {
@@ -48,7 +47,6 @@ public class Transform : Component
         Siblings.Add(this);
     }
 
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays)
     {
         if (p == m_Parent) return;
@@ -80,8 +78,8 @@ public class Transform : Component
     public virtual Vector3 localPosition { get => m_Pos; set => m_Pos = value; }
     public Quaternion localRotation { get => m_Rot; set => m_Rot = value; }
     public Vector3 localScale { get => m_Scale; set => m_Scale = value; }
-    public Vector3 localEulerAngles { get => m_Rot.eulerAngles; set => m_Rot = Quaternion.Euler(value); }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+    public Vector3 localEulerAngles => m_Rot.eulerAngles;
+    public Vector3 eulerAngles => rotation.eulerAngles;
     public Quaternion rotation
     {
         get => m_Parent == null ? m_Rot : m_Parent.rotation * m_Rot;
@@ -168,8 +166,6 @@ public static class RectTransformUtility
 public sealed class CanvasGroup : Behaviour
 {
     [field: SerializeField] public float alpha { get; set; } = 1;
-    [field: SerializeField] public bool interactable { get; set; } = true;
-    [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
 }
 
 public sealed class Camera : Behaviour { }
