@@ -16,10 +16,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void OnDisable()
-        {
-        }
-
         public virtual bool IsActive()
         {
             return isActiveAndEnabled;
@@ -28,7 +24,6 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current;
     }
 
     public class BaseEventData
@@ -51,8 +46,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId;
-        public Vector2 position;
         public Vector2 delta;
         public InputButton button;
     }
@@ -96,11 +89,7 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
         public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
-        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
-        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
 
         // Calls functor on every active, enabled component of target implementing T; true if any.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -28,7 +28,6 @@ namespace UnityEngine.UI
                 }
                 return m_Material;
             }
-            set { m_Material = value; }
         }
 
         public RectTransform rectTransform
@@ -105,7 +104,6 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public Sprite sprite;
     }
 
     // Monospaced layout: character i of line k (a '\n' takes a cell at the end of its line) is a quad

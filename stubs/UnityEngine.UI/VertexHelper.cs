@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI (Unity UI package): UIVertex, VertexHelper, IMeshModifier and
 // BaseMeshEffect. A VertexHelper keeps vertices plus a triangle index list; a quad is 4 vertices
 // (0 top-left, 1 top-right, 2 bottom-right, 3 bottom-left for text) and 6 indices 0,1,2, 2,3,0.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -16,7 +15,7 @@ namespace UnityEngine.UI
         public static UIVertex simpleVert = new UIVertex { position = Vector3.zero, color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero };
     }
 
-    public class VertexHelper : IDisposable
+    public class VertexHelper
     {
         private readonly List<UIVertex> verts = new List<UIVertex>();
         private readonly List<int> indices = new List<int>();
@@ -28,11 +27,6 @@ namespace UnityEngine.UI
         {
             verts.Clear();
             indices.Clear();
-        }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i)
-        {
-            vertex = verts[i];
         }
 
         public void SetUIVertex(UIVertex vertex, int i)
@@ -78,11 +72,6 @@ namespace UnityEngine.UI
         {
             return new List<UIVertex>(verts);
         }
-
-        public void Dispose()
-        {
-            Clear();
-        }
     }
 
     public interface IMeshModifier
@@ -92,8 +81,6 @@ namespace UnityEngine.UI
 
     public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
     {
-        public Graphic graphic { get { return GetComponent<Graphic>(); } }
-
         public abstract void ModifyMesh(VertexHelper vh);
     }
 }
