@@ -1,14 +1,13 @@
-// Stand-in for UnityEngine.UI.ScrollRect and Slider (Unity UI package). ScrollRect: a drag moves
-// content by the pointer delta on the enabled axes, kept inside the view (no elasticity or
-// inertia); content moved any way (drag or code) raises onValueChanged with normalizedPosition in
-// the next LateUpdate. Positions assume content is a child of the viewport.
+// Stand-in for UnityEngine.UI.ScrollRect and Slider (Unity UI package). ScrollRect: content moved
+// by code raises onValueChanged with normalizedPosition in the next LateUpdate (no drag handling:
+// nothing delivers drags here). Positions assume content is a child of the viewport.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour
     {
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
@@ -75,73 +74,9 @@ namespace UnityEngine.UI
             return (viewMin - contentMin) / (contentSize - viewSize);
         }
 
-        private void SetNormalized(float value, int axis)
-        {
-            if (content == null)
-            {
-                return;
-            }
-            float range = axis == 0 ? content.rect.width - viewRect.rect.width : content.rect.height - viewRect.rect.height;
-            float shift = (value - GetNormalized(axis)) * Mathf.Max(range, 0);
-            Vector2 ap = content.anchoredPosition;
-            if (axis == 0)
-            {
-                ap.x -= shift;
-            }
-            else
-            {
-                ap.y -= shift;
-            }
-            content.anchoredPosition = ap;
-        }
-
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
-
         public Vector2 normalizedPosition
         {
             get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set
-            {
-                SetNormalized(value.x, 0);
-                SetNormalized(value.y, 1);
-            }
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-            if (content == null || eventData.button != PointerEventData.InputButton.Left || !IsActive())
-            {
-                return;
-            }
-            Vector2 ap = content.anchoredPosition;
-            if (horizontal)
-            {
-                ap.x += eventData.delta.x;
-            }
-            if (vertical)
-            {
-                ap.y += eventData.delta.y;
-            }
-            content.anchoredPosition = ap;
-            // Keep content covering the view: clamp normalized positions to 0..1.
-            Vector2 n = normalizedPosition;
-            if (horizontal && (n.x < 0 || n.x > 1))
-            {
-                horizontalNormalizedPosition = Mathf.Clamp01(n.x);
-            }
-            if (vertical && (n.y < 0 || n.y > 1))
-            {
-                verticalNormalizedPosition = Mathf.Clamp01(n.y);
-            }
-        }
-
-        public virtual void OnEndDrag(PointerEventData eventData)
-        {
         }
     }
 
