@@ -298,9 +298,6 @@ namespace DG.Tweening
 
         public static int KillAll(bool complete = false) => Each(null, t => t.Kill(complete));
 
-        public static int Kill(object targetOrId, bool complete = false) =>
-            targetOrId == null ? 0 : Each(targetOrId, t => t.Kill(complete));
-
         public static int Pause(object targetOrId) =>
             targetOrId == null ? 0 : Each(targetOrId, t => t.playing = false);
     }
@@ -337,10 +334,6 @@ namespace DG.Tweening
     {
         public static bool IsActive(this Tween t) => t != null && t.active;
 
-        public static bool IsPlaying(this Tween t) => t.IsActive() && t.playing;
-
-        public static void Complete(this Tween t) => t.Finish();
-
         // complete: jump to the end and call OnComplete first.
         public static void Kill(this Tween t, bool complete = false)
         {
@@ -350,9 +343,5 @@ namespace DG.Tweening
             }
             t.active = false;
         }
-
-        public static T Pause<T>(this T t) where T : Tween => TweenSettingsExtensions.Set(t, x => x.playing = false);
-
-        public static T Play<T>(this T t) where T : Tween => TweenSettingsExtensions.Set(t, x => x.playing = t.active && !t.completed);
     }
 }
