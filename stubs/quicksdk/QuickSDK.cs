@@ -13,7 +13,6 @@ namespace quicksdk
 
     public class ErrorMsg
     {
-        public string errMsg;
     }
 
     public class PayResult
