@@ -101,23 +101,5 @@ public class LuaTable : LuaBaseRef
         set { Set(key, value); }
     }
 
-    public object this[int key]
-    {
-        get { return Get(key); }
-        set { Set(key, value); }
-    }
-
-    public int Length
-    {
-        get
-        {
-            Lua l = Alive();
-            Push(l);
-            int n = (int)l.RawLen(-1);
-            l.Pop(1);
-            return n;
-        }
-    }
-
     public LuaFunction GetLuaFunction(string name) => Get(name) as LuaFunction;
 }

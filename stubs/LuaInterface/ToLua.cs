@@ -271,12 +271,8 @@ public static class ToLua
 
     // Integral numbers arrive as Lua integers (see lua_pushnumber); arrays go over as userdata, as in tolua.
     public static void Push(IntPtr L, byte[] b) => PushVar(Lua.FromIntPtr(L), b);
-    public static void Push(IntPtr L, string s) => PushVar(Lua.FromIntPtr(L), s);
-    public static void Push(IntPtr L, bool b) => LuaDLL.lua_pushboolean(L, b);
-    public static void Push(IntPtr L, double n) => LuaDLL.lua_pushnumber(L, n);
     public static void Push(IntPtr L, UnityEngine.Object o) => PushVar(Lua.FromIntPtr(L), o);
     public static void Push(IntPtr L, Array a) => PushObject(L, a);
-    public static void Push(IntPtr L, object o) => PushVar(Lua.FromIntPtr(L), o);
 
     public static void PushObject(IntPtr L, object o)
     {
