@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Threading;
 using LuaInterface;
 using Spine.Unity;
 using UnityEngine;
@@ -38,20 +37,12 @@ public class LuaTests : IDisposable
     public void PackedLoadReadsScriptsThroughGetBuffer()
     {
         string dir = TestGame.packedBuild("luaMain.lua", "found = require 'x' .. require 'a.b' .. require 't'\nok, missing = pcall(require, 'no.pe')\nticks = 0\nfunction update() ticks = ticks + 1 end",
-            "framework/x.lua", "return 'x'", "a/b.lua", "return 'b'", "framework/tolua/t.lua", "return 't'"), persistent = TestGame.persistent;
-        File.Delete(Path.Combine(persistent, "files.txt"));
-        Player.Reset();
-        try
+            "framework/x.lua", "return 'x'", "a/b.lua", "return 'b'", "framework/tolua/t.lua", "return 't'");
+        File.Delete(Path.Combine(TestGame.persistent, "files.txt"));
+        TestGame.device(dir, root =>
         {
-            GameObject root = Program.start(new[] { "Android", dir, persistent });
-            LuaState lua = null;
-            for (int i = 0; i < 400 && (lua == null || lua.GetFunction("update") == null); i++)
-            {
-                TestGame.frames(1, 0.05f);
-                lua = root.GetComponent<LuaLooper>()?.luaState;
-                Thread.Sleep(2);
-            }
-            Assert.NotNull(lua);
+            Assert.True(TestGame.framesUntil(() => root.GetComponent<LuaLooper>()?.luaState?.GetFunction("update") != null, 0.05f));
+            LuaState lua = root.GetComponent<LuaLooper>().luaState;
             Assert.Equal("xbt", Get(lua, "found"));
             Assert.Equal(false, Get(lua, "ok"));
             Assert.Contains("lua script no/pe.lua not found", (string)Get(lua, "missing"));
@@ -59,12 +50,7 @@ public class LuaTests : IDisposable
             double ticks = (double)Get(lua, "ticks");
             TestGame.frames(2);
             Assert.Equal(ticks + 2, Get(lua, "ticks"));
-        }
-        finally
-        {
-            Player.Reset();
-            Application.platform = RuntimePlatform.WindowsEditor;
-        }
+        });
     }
 
     [Theory]

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -25,17 +24,6 @@ public class NetworkTests : IDisposable
         server.Stop();
     }
 
-    static bool until(Func<bool> done)
-    {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (!done() && clock.ElapsedMilliseconds < 2000)
-        {
-            TestGame.frames(1);
-            Thread.Sleep(5);
-        }
-        return done();
-    }
-
     object get(string expr) => lua.DoString("return " + expr)[0];
 
     void connect(int p) => GameData.networkManager.connect("127.0.0.1", p, lua.GetFunction("onConnect"), lua.GetFunction("onReceive"));
@@ -51,7 +39,7 @@ public class NetworkTests : IDisposable
         connect(port);
         var accept = server.AcceptSocketAsync();
         Assert.True(accept.Wait(2000));
-        Assert.True(!wait || until(() => (double)get("#conns") > n));
+        Assert.True(!wait || TestGame.framesUntil(() => (double)get("#conns") > n));
         return accept.Result;
     }
 
@@ -61,7 +49,7 @@ public class NetworkTests : IDisposable
         using Socket s = open(false);
         Thread.Sleep(20);
         Assert.Equal(0.0, get("#conns"));
-        Assert.True(until(() => (double)get("#conns") == 1));
+        Assert.True(TestGame.framesUntil(() => (double)get("#conns") == 1));
         Assert.Equal("true:", get("conns[1]"));
     }
 
@@ -73,7 +61,7 @@ public class NetworkTests : IDisposable
         int p = port;
         server.Stop();
         connect(p);
-        Assert.True(until(() => (double)get("#conns") == 1));
+        Assert.True(TestGame.framesUntil(() => (double)get("#conns") == 1));
         Assert.Matches("^false:.+", (string)get("conns[1]"));
     }
 
@@ -92,7 +80,7 @@ public class NetworkTests : IDisposable
         TestGame.frames(1);
         for (int i = 0; i < 2; i++)
         {
-            Assert.True(i == 0 ? SpinWait.SpinUntil(() => s.Available > 0, 2000) : until(() => s.Available > 0));
+            Assert.True(i == 0 ? SpinWait.SpinUntil(() => s.Available > 0, 2000) : TestGame.framesUntil(() => s.Available > 0));
             Thread.Sleep(20);
             byte[] d = new byte[s.Available];
             s.Receive(d);
@@ -127,7 +115,7 @@ public class NetworkTests : IDisposable
         int third = all.Length - hs - n, from = third + 1;
         s.Send(all, 0, from, SocketFlags.None);
         Thread.Sleep(20);
-        Assert.True(until(() => (double)get("#got") > 0));
+        Assert.True(TestGame.framesUntil(() => (double)get("#got") > 0));
         Assert.Equal(2.0, get("#got"));
         foreach (int cut in new[] { third + hs + n / 2, all.Length })
         {
@@ -140,7 +128,7 @@ public class NetworkTests : IDisposable
             s.Send(all, from, cut - from, SocketFlags.None);
             from = cut;
         }
-        Assert.True(until(() => (double)get("#got") == 3));
+        Assert.True(TestGame.framesUntil(() => (double)get("#got") == 3));
         Assert.Equal($"1:{n} 2:{n} 3:{n}", get("table.concat(got, ' ')"));
     }
 

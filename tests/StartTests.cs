@@ -13,32 +13,6 @@ public class StartTests
 {
     private static readonly string persistent = TestGame.persistent;
 
-    // Frames until the condition holds; the copies run on worker threads, so real time passes too.
-    private static bool framesUntil(Func<bool> done, float dt = 0.05f)
-    {
-        for (int i = 0; i != 400 && !done(); ++i)
-        {
-            Player.Frame(dt);
-            Thread.Sleep(2);
-        }
-        return done();
-    }
-
-    private static void device(Action run, params string[] args)
-    {
-        Player.Reset();
-        Program.start(args);
-        try
-        {
-            run();
-        }
-        finally
-        {
-            Player.Reset();
-            Application.platform = RuntimePlatform.WindowsEditor;
-        }
-    }
-
     private static string logs()
     {
         using (var fs = new FileStream(persistent + "/_logs.txt", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -60,7 +34,7 @@ public class StartTests
     public void DeviceStartFadesSplashCopiesScriptsAndStartsPackedLua()
     {
         string dir = TestGame.packedBuild("luaMain.lua", "function start() started = true end");
-        device(() =>
+        TestGame.device(dir, root =>
         {
             var cg = GameObject.Find("root/ui/imgSplashBg/imgSplash").GetComponent<CanvasGroup>();
             var node = GameObject.Find("root").transform.Find("ui/imgSplashBg/nodeInitializing").gameObject;
@@ -70,13 +44,13 @@ public class StartTests
             Assert.InRange(cg.alpha, 0.4f, 0.6f);
             TestGame.frames(22, 0.025f);
             Assert.True(node.activeSelf);
-            Assert.True(framesUntil(() => !node.activeSelf));
+            Assert.True(TestGame.framesUntil(() => !node.activeSelf, 0.05f));
             Assert.Equal(0, cg.alpha);
             Assert.Equal(true, GameData.root.GetComponent<LuaInterface.LuaLooper>().luaState.DoString("return started")[0]);
             Assert.True(File.Exists(persistent + "/_scripts") && File.Exists(persistent + "/_dependencies"));
             Assert.Contains("start info : Android, released, unextracted", logs());
             Assert.Contains("] lua start", logs());
-        }, "Android", dir, persistent);
+        });
     }
 
     [Fact]
@@ -92,7 +66,7 @@ public class StartTests
             }
         };
         Application.logMessageReceived += onLog;
-        device(() => Assert.True(framesUntil(() => thrown.Count > 0)), "Android", dir, persistent);
+        TestGame.device(dir, root => Assert.True(TestGame.framesUntil(() => thrown.Count > 0, 0.05f)));
         Application.logMessageReceived -= onLog;
         Assert.Contains("_scripts", thrown[0]);
         Assert.Matches(@"\[[-0-9]{10} (\d\d):\d\d:\d\d\] error in setup : .*_scripts", logs());
@@ -106,7 +80,7 @@ public class StartTests
         File.WriteAllBytes(persistent + "/_logs.txt", new byte[4 * 1024 * 1024 + 1]);
         File.Delete(persistent + "/_traces.txt");
         Config.useTracer = true;
-        device(() => Assert.True(framesUntil(() => File.Exists(persistent + "/_traces.txt") && new FileInfo(persistent + "/_traces.txt").Length > 0)), "Android", TestGame.packedBuild("luaMain.lua", ""), persistent);
+        TestGame.device(TestGame.packedBuild("luaMain.lua", ""), root => Assert.True(TestGame.framesUntil(() => File.Exists(persistent + "/_traces.txt") && new FileInfo(persistent + "/_traces.txt").Length > 0, 0.05f)));
         Config.useTracer = false;
         Assert.True(new FileInfo(persistent + "/_logs.txt").Length < 4096);
         Assert.Matches(@"^_deserializeDependencies \d+\.\d{3}\r?\n$", File.ReadAllText(persistent + "/_traces.txt"));
@@ -199,10 +173,10 @@ public class StartTests
         var owner = new GameObject("owner").AddComponent<EventSender>();
         string text = null, error = null;
         WebFile.loadHttpText(owner, "http://127.0.0.1:" + port + "/?a", t => text = t, e => error = e);
-        Assert.True(framesUntil(() => text != null));
+        Assert.True(TestGame.framesUntil(() => text != null, 0.05f));
         server.Stop();
         WebFile.loadHttpText(owner, "http://127.0.0.1:" + port + "/", t => text = "wrong", e => error = e);
-        Assert.True(framesUntil(() => error != null));
+        Assert.True(TestGame.framesUntil(() => error != null, 0.05f));
         Assert.Equal("hello", text);
     }
 }

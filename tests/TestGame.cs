@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
+using System.Threading;
 using LuaInterface;
 using UnityEngine;
 
@@ -19,6 +22,40 @@ public static class TestGame
         for (int i = 0; i != n; ++i)
         {
             Player.Frame(dt);
+        }
+    }
+
+    /// <summary>
+    /// Frames until the condition holds, for at most 2 s: sockets and file copies work on other
+    /// threads, so real time passes too.
+    /// </summary>
+    public static bool framesUntil(Func<bool> done, float dt = 1 / 60f)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!done() && clock.ElapsedMilliseconds < 2000)
+        {
+            Player.Frame(dt);
+            Thread.Sleep(2);
+        }
+        return done();
+    }
+
+    /// <summary>
+    /// The device start on the packed build in dir. Root is destroyed while the platform is still
+    /// Android, so that its OnDestroy closes the device log; then the platform is the editor's again.
+    /// </summary>
+    public static void device(string dir, Action<GameObject> run)
+    {
+        Player.Reset();
+        GameObject root = Program.start(new[] { "Android", dir, persistent });
+        try
+        {
+            run(root);
+        }
+        finally
+        {
+            Player.Reset();
+            Application.platform = RuntimePlatform.WindowsEditor;
         }
     }
 
