@@ -70,7 +70,7 @@ namespace DG.Tweening.Core.Easing
     // Ease curves: position in [0, 1] after `time` of `duration`.
     public static class EaseManager
     {
-        const float C1 = 1.70158f, C2 = C1 * 1.525f, C3 = C1 + 1f;
+        const float C1 = 1.70158f, C2 = C1 * 1.525f, C3 = C1 + 1f, C4 = 2f * MathF.PI / 3f, C5 = 2f * MathF.PI / 4.5f;
 
         public static float Evaluate(Ease ease, float time, float duration)
         {
@@ -90,6 +90,14 @@ namespace DG.Tweening.Core.Easing
                 case Ease.InExpo: return t == 0f ? 0f : MathF.Pow(2f, 10f * t - 10f);
                 case Ease.OutExpo: return t == 1f ? 1f : 1f - MathF.Pow(2f, -10f * t);
                 case Ease.InOutExpo: return t == 0f || t == 1f ? t : t < 0.5f ? MathF.Pow(2f, 20f * t - 10f) / 2f : 1f - MathF.Pow(2f, -20f * t + 10f) / 2f;
+                case Ease.InCirc: return 1f - MathF.Sqrt(1f - t * t);
+                case Ease.OutCirc: return MathF.Sqrt(1f - (t - 1f) * (t - 1f));
+                case Ease.InOutCirc: return t < 0.5f ? (1f - MathF.Sqrt(1f - 4f * t * t)) / 2f : (MathF.Sqrt(1f - MathF.Pow(2f - 2f * t, 2f)) + 1f) / 2f;
+                case Ease.InElastic: return t == 0f || t == 1f ? t : -MathF.Pow(2f, 10f * t - 10f) * MathF.Sin((10f * t - 10.75f) * C4);
+                case Ease.OutElastic: return t == 0f || t == 1f ? t : MathF.Pow(2f, -10f * t) * MathF.Sin((10f * t - 0.75f) * C4) + 1f;
+                case Ease.InOutElastic:
+                    return t == 0f || t == 1f ? t : t < 0.5f ? -MathF.Pow(2f, 20f * t - 10f) * MathF.Sin((20f * t - 11.125f) * C5) / 2f
+                        : MathF.Pow(2f, -20f * t + 10f) * MathF.Sin((20f * t - 11.125f) * C5) / 2f + 1f;
                 case Ease.InBack: return C3 * t * t * t - C1 * t * t;
                 case Ease.OutBack: return 1f + C3 * MathF.Pow(t - 1f, 3f) + C1 * MathF.Pow(t - 1f, 2f);
                 case Ease.InOutBack:
@@ -98,7 +106,8 @@ namespace DG.Tweening.Core.Easing
                 case Ease.InBounce: return 1f - Bounce(1f - t);
                 case Ease.OutBounce: return Bounce(t);
                 case Ease.InOutBounce: return t < 0.5f ? (1f - Bounce(1f - 2f * t)) / 2f : (1f + Bounce(2f * t - 1f)) / 2f;
-                default: return Out(t, 2); // OutQuad, DOTween's default
+                // Unset, and the Flash family, whose overshoot and period no caller here sets, run as the default ease.
+                default: return ease == DOTween.defaultEaseType ? t : Evaluate(DOTween.defaultEaseType, time, duration);
             }
         }
 
@@ -260,6 +269,7 @@ namespace DG.Tweening
                     catch (Exception e)
                     {
                         Debug.LogException(e);
+                        t.active = false; // as DOTween's safe mode: logged once, then killed
                     }
                 }
             }
