@@ -74,7 +74,7 @@ public class NetworkManager
     {
         lock (so)
         {
-            if (st != Status.Disconnected)
+            if (client != null)
             {
                 client.Close();
                 client = null;
@@ -134,14 +134,28 @@ public class NetworkManager
                     after.writeBytes(flag);
                     after.writeBytes(encode);
                     st = Status.Writing;
-                    stream.BeginWrite(after.toBytes(), 0, after.length, result =>
+                    try
                     {
-                        lock (so)
+                        stream.BeginWrite(after.toBytes(), 0, after.length, result =>
                         {
-                            stream.EndWrite(result);
-                            st = Status.Connected;
-                        }
-                    }, null);
+                            lock (so)
+                            {
+                                try
+                                {
+                                    stream.EndWrite(result);
+                                    st = Status.Connected;
+                                }
+                                catch (Exception)
+                                {
+                                    st = Status.Disconnected;
+                                }
+                            }
+                        }, null);
+                    }
+                    catch (Exception)
+                    {
+                        st = Status.Disconnected;
+                    }
                 }
             }
             lock (buffer)
@@ -154,15 +168,28 @@ public class NetworkManager
                     {
                         st = Status.Reading;
                         int offset = buffer.ib;
-                        buffer.ib += available;
-                        stream.BeginRead(buffer.buffer, offset, available, result =>
+                        try
                         {
-                            lock (so)
+                            stream.BeginRead(buffer.buffer, offset, available, result =>
                             {
-                                stream.EndRead(result);
-                                st = Status.Connected;
-                            }
-                        }, null);
+                                lock (so)
+                                {
+                                    try
+                                    {
+                                        buffer.ib += stream.EndRead(result);
+                                        st = Status.Connected;
+                                    }
+                                    catch (Exception)
+                                    {
+                                        st = Status.Disconnected;
+                                    }
+                                }
+                            }, null);
+                        }
+                        catch (Exception)
+                        {
+                            st = Status.Disconnected;
+                        }
                     }
                 }
             }

@@ -143,6 +143,19 @@ public class NetworkTests : IDisposable
         Assert.Equal("true:", get("conns[2]"));
     }
 
+    [Fact]
+    public void ResetWhileWritingLeavesTheConnectionDisconnected()
+    {
+        Socket s = open();
+        s.LingerState = new LingerOption(true, 0);
+        s.Close();
+        Thread.Sleep(50);
+        ByteBuffer b = new ByteBuffer();
+        b.writeBytes(new byte[9]);
+        GameData.networkManager.send(b);
+        Assert.True(TestGame.framesUntil(() => GameData.networkManager.st == NetworkManager.Status.Disconnected));
+    }
+
     [Theory]
     [InlineData(0)]
     [InlineData(1)]
