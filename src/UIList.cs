@@ -43,6 +43,7 @@ public class UIList : MonoBehaviour {
 	private ScrollRect scroller;
 	
 	private float scrolls; // scroll delta, skip refresh when too small
+	private Vector2 scrollPos; // last reported scroll position
 	private float vw, vh; // view width, height
 	private float w, h; // item width, height
 	private int xCapacity; // x count of content
@@ -85,9 +86,10 @@ public class UIList : MonoBehaviour {
 		scroller.vertical = v;
 		scroller.horizontal = !v;
 		scroller.onValueChanged.AddListener((Vector2 pos) => {
-			scrolls += pos.magnitude;
-			// Reported magnitudes must add up to 0.1 before a refresh, so small scroll moves don't
-			// relayout every frame.
+			scrolls += (pos - scrollPos).magnitude;
+			scrollPos = pos;
+			// Moves of the normalised position must add up to 0.1 before a refresh, so small scroll
+			// moves don't relayout every frame.
 			if (scrolls >= 0.1f) {
 				scrolls = 0;
 				refresh();

@@ -73,6 +73,23 @@ public class UITests
         Assert.Null(els[19].go);
     }
 
+    [Fact]
+    public void ListRefreshesOnScrollMovementUpToTheEnd()
+    {
+        Player.Reset();
+        var l = List(LT.VerticalLeft, 400, 100, 100);
+        var els = new List<UIList.Element>();
+        for (int i = 0; i < 20; i++) els.Add(l.add(i));
+        l.refresh();
+        TestGame.frames(1);
+        l.offset(0, 100);
+        TestGame.frames(1);
+        Assert.Null(els[16].go);
+        l.offset(0, 100);
+        TestGame.frames(1);
+        Assert.NotNull(els[19].go);
+    }
+
     [Theory]
     [InlineData(2, "L", 0, 0)]
     [InlineData(3, "L", 1, 0)]
