@@ -59,9 +59,9 @@ public class Logger {
             string s = string.Format("[{0}] {1}", time, info);
             sw.WriteLine(s);
             sw.Flush();
-            // Newlines become '+' so a multi-line message and its stack trace fit in one query
-            // string; the result and error callbacks do nothing.
-            WebFile.loadHttpText(GameData.root, "http://logs.example/?" + s.Replace('\n', '+'), (ret) => {
+            // The message is escaped, with newlines as '+', so a multi-line message and its stack
+            // trace fit in one query string; the result and error callbacks do nothing.
+            WebFile.loadHttpText(GameData.root, "http://logs.example/?" + Uri.EscapeDataString(s).Replace("%0A", "+"), (ret) => {
 
             }, (err) => {
             });
@@ -76,7 +76,7 @@ public class Logger {
             string s = string.Format("[{0}] {1}", time, info);
             sw.WriteLine(s);
             sw.Flush();
-            WebFile.loadHttpText(GameData.root, "http://logs.example/?" + s.Replace('\n', '+'), (ret) => {
+            WebFile.loadHttpText(GameData.root, "http://logs.example/?" + Uri.EscapeDataString(s).Replace("%0A", "+"), (ret) => {
 
             }, (err) => {
             });

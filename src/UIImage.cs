@@ -85,8 +85,8 @@ public class UIImage : Image
                 Mathf.Min(rect.x + (rect.width / 2) + (hollowTex.width / 2), hollowTex.width),
                 Mathf.Min(rect.y + (rect.height / 2) + (hollowTex.height / 2), hollowTex.height));
             hollowTex.SetPixels((int)rect.xMin, (int)rect.yMin, (int)rect.width, (int)rect.height, colors);
-            hollowTex.Apply();
         }
+        hollowTex.Apply();
 
         material.SetTexture("_HollowTex", hollowTex);
     }

@@ -92,7 +92,7 @@ public class UILoopEffect : MonoBehaviour
             float l = s * 2;
             float x = t - Mathf.Floor(t / l) * l;
             x = Mathf.Lerp(a, b, (x < s ? x : (l - x)) / s);
-            rt.localScale = new Vector2(x, x);
+            rt.localScale = new Vector3(x, x, 1);
         }
     }
 

@@ -9,7 +9,7 @@ public class WorkQueue
         public Thread thread;
         public Action onStart;
         public Action onFinish;
-        public bool finished = false;
+        public volatile bool finished = false;
 
         public Worker(Action _onStart, Action _onFinish)
         {
