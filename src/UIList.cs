@@ -220,6 +220,8 @@ public class UIList : MonoBehaviour {
 			if (rect.Overlaps(element.rect)) {
 				if (element.go == null) {
 					showQueue.Enqueue(element);
+				} else {
+					element.go.GetComponent<RectTransform>().anchoredPosition = new Vector2(element.rect.x, -element.rect.y);
 				}
 			} else {
 				if (element.go != null) {

@@ -155,6 +155,7 @@ public class UITests
         Assert.False(ago.activeSelf);
         l.refresh();
         Assert.Equal(new Rect(200, 0, 100, 100), d.rect);
+        Assert.Equal(new Vector2(200, 0), d.go.GetComponent<RectTransform>().anchoredPosition);
         Assert.Equal("element2", d.go.name);
         Assert.Throws<ArgumentOutOfRangeException>(() => l.remove(3));
         l.clear();
