@@ -48,7 +48,7 @@ public class Root : MonoBehaviour
 
         // Resolution setup waits for the splash to finish before reporting the UI size. Managers
         // are only initialised from its callback.
-        StartCoroutine(setupResulution((screenRuntimeWidth, screenRuntimeHeight) =>
+        StartCoroutine(setupResolution((screenRuntimeWidth, screenRuntimeHeight) =>
         {
             GameData.init(this, screenRuntimeWidth, screenRuntimeHeight);
             Logger.log(String.Format("start info : {0}, {1}, {2}, ui={3}x{4}, screen={5}x{6}", Config.runtime, GameData.debug ? "debug" : "released", GameData.extracted ? "extracted" : "unextracted", GameData.screenRuntimeWidth, GameData.screenRuntimeHeight, Screen.width, Screen.height));
@@ -169,45 +169,45 @@ public class Root : MonoBehaviour
     /// Works on short side divided by long side. Displays wider than 9:16 fix the short side
     /// (360/540/720 by quality level); others fix the long side (640/960/1280).
     /// </summary>
-    private IEnumerator setupResulution(Action<float, float> callback)
+    private IEnumerator setupResolution(Action<float, float> callback)
     {
         yield return new WaitForEndOfFrame();
         float width = Mathf.Min(Screen.width, Screen.height);
         float height = Mathf.Max(Screen.width, Screen.height);
-        float screenrRatio = width / height;
+        float screenRatio = width / height;
 
         float baseRatio = 9.0f / 16;
          
-        bool flag = (screenrRatio > baseRatio);
+        bool wider = screenRatio > baseRatio;
         int settingLevel = QualitySettings.GetQualityLevel();
-        if (flag)
+        if (wider)
         {
             if (settingLevel == 0)
             {
-                Screen.SetResolution(360, (int)(360 / screenrRatio), true);
+                Screen.SetResolution(360, (int)(360 / screenRatio), true);
             }
             else if (settingLevel == 1)
             {
-                Screen.SetResolution(540, (int)(540 / screenrRatio), true);
+                Screen.SetResolution(540, (int)(540 / screenRatio), true);
             }
             else
             {
-                Screen.SetResolution(720, (int)(720 / screenrRatio), true);
+                Screen.SetResolution(720, (int)(720 / screenRatio), true);
             }
         }
         else
         {
             if (settingLevel == 0)
             {
-                Screen.SetResolution((int)(screenrRatio * 640), 640, true);
+                Screen.SetResolution((int)(screenRatio * 640), 640, true);
             }
             else if (settingLevel == 1)
             {
-                Screen.SetResolution((int)(screenrRatio * 960), 960, true);
+                Screen.SetResolution((int)(screenRatio * 960), 960, true);
             }
             else
             {
-                Screen.SetResolution((int)(screenrRatio * 1280), 1280, true);
+                Screen.SetResolution((int)(screenRatio * 1280), 1280, true);
             }
         }
 
@@ -215,7 +215,7 @@ public class Root : MonoBehaviour
         RectTransform rtUI = nodeUI.GetComponent<RectTransform>();
         CanvasScaler canvasScale = nodeUI.GetComponent<CanvasScaler>();
         // The scaler matches height on wider displays and width otherwise.
-        canvasScale.matchWidthOrHeight = flag ? 1 : 0;
+        canvasScale.matchWidthOrHeight = wider ? 1 : 0;
         // One more frame lets the canvas lay out at the new resolution before its size is read.
         yield return new WaitForEndOfFrame();
 
@@ -229,8 +229,6 @@ public class Root : MonoBehaviour
 
     private IEnumerator showSplash()
     {
-        float t0 = Time.realtimeSinceStartup;
-
         // Debug builds skip the fade and start Lua as soon as loading finishes.
         if (GameData.debug)
         {
