@@ -10,7 +10,7 @@ public class XXTea
         {
             return data;
         }
-        return toByteArray(encrypt(touintArray(data, true), touintArray(key, false)), false);
+        return toByteArray(encrypt(toUIntArray(data, true), toUIntArray(key, false)), false);
     }
 
     public static byte[] decrypt(byte[] data, byte[] key)
@@ -19,7 +19,7 @@ public class XXTea
         {
             return data;
         }
-        return toByteArray(decrypt(touintArray(data, false), touintArray(key, false)), true);
+        return toByteArray(decrypt(toUIntArray(data, false), toUIntArray(key, false)), true);
     }
 
     public static uint[] encrypt(uint[] v, uint[] k)
@@ -33,7 +33,7 @@ public class XXTea
         if (k.Length < 4)
         {
             uint[] key = new uint[4];
-            System.Array.Copy(k, 0, key, 0, k.Length);
+            Array.Copy(k, 0, key, 0, k.Length);
             k = key;
         }
         z = v[n];
@@ -41,7 +41,7 @@ public class XXTea
         const uint delta = 0x9E3779B9;
         sum = 0;
         q = (uint)(6 + 52 / (n + 1));
-        while ((q-- > 0) != false)
+        while (q-- > 0)
         {
             sum += delta;
             e = sum >> 2 & 3;
@@ -63,33 +63,33 @@ public class XXTea
         {
             return v;
         }
-        uint z, y, sum, e, p, q;
+        uint z, y, sum, e, p;
         if (k.Length < 4)
         {
             uint[] key = new uint[4];
-            System.Array.Copy(k, 0, key, 0, k.Length);
+            Array.Copy(k, 0, key, 0, k.Length);
             k = key;
         }
         z = v[n];
         y = v[0];
         const uint delta = 0x9E3779B9;
-        q = (6 + 52 / (n + 1)) * delta;
-        while (q != 0)
+        sum = (6 + 52 / (n + 1)) * delta;
+        while (sum != 0)
         {
-            sum = q >> 2 & 3;
+            e = sum >> 2 & 3;
             for (p = n; p > 0; p--)
             {
                 z = v[p - 1];
-                y = v[p] -= (z >> 5 ^ y << 2) + (y >> 3 ^ z << 4) ^ (q ^ y) + (k[p & 3 ^ sum] ^ z);
+                y = v[p] -= (z >> 5 ^ y << 2) + (y >> 3 ^ z << 4) ^ (sum ^ y) + (k[p & 3 ^ e] ^ z);
             }
             z = v[n];
-            y = v[0] -= (z >> 5 ^ y << 2) + (y >> 3 ^ z << 4) ^ (q ^ y) + (k[p & 3 ^ sum] ^ z);
-            q -= delta;
+            y = v[0] -= (z >> 5 ^ y << 2) + (y >> 3 ^ z << 4) ^ (sum ^ y) + (k[p & 3 ^ e] ^ z);
+            sum -= delta;
         }
         return v;
     }
 
-    private static uint[] touintArray(byte[] data, bool includeLength)
+    private static uint[] toUIntArray(byte[] data, bool includeLength)
     {
         uint n = (data.Length & 3) == 0 ? (uint)data.Length >> 2 : ((uint)data.Length >> 2) + 1;
         uint[] result;
