@@ -49,23 +49,23 @@ public class ResourceManager
         string[] lines = dependencies.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0, size = lines.Length; i != size;)
         {
-            string[] part1 = lines[i++].Split('=');
+            string[] bundleLine = lines[i++].Split('=');
             // getBundle and getAsset create entries on first sight, so a dependency may be named
             // before the line that defines it.
-            Bundle bundle = getBundle(part1[0]);
-            for (int j = 0, jsize = int.Parse(part1[1]); j != jsize; j++)
+            Bundle bundle = getBundle(bundleLine[0]);
+            for (int j = 0, jsize = int.Parse(bundleLine[1]); j != jsize; j++)
             {
-                string[] part2 = lines[i++].Split(':');
-                string name1 = part2[0].Trim();
-                Asset asset = getAsset(name1);
-                asset.name = name1;
+                string[] assetLine = lines[i++].Split(':');
+                string assetName = assetLine[0].Trim();
+                Asset asset = getAsset(assetName);
+                asset.name = assetName;
                 bundle.assets.Add(asset);
-                if (part2.Length == 2)
+                if (assetLine.Length == 2)
                 {
-                    string[] names = part2[1].Split(',');
-                    foreach (string name2 in names)
+                    string[] names = assetLine[1].Split(',');
+                    foreach (string dependency in names)
                     {
-                        asset.dependencies.Add(getAsset(name2));
+                        asset.dependencies.Add(getAsset(dependency));
                     }
                     asset.dependenciesConfig = String.Join(",", names);
                 }
@@ -201,13 +201,13 @@ public class ResourceManager
 
         // The unload scan runs at most every 2 seconds, so a bundle can stay loaded up to about 2
         // seconds past its unloadTime.
-        float t1 = Time.realtimeSinceStartup;
-        if (t1 >= bundleCacheRefreshTime)
+        float now = Time.realtimeSinceStartup;
+        if (now >= bundleCacheRefreshTime)
         {
-            bundleCacheRefreshTime = t1 + 2;
+            bundleCacheRefreshTime = now + 2;
             foreach (Bundle bundle in bundles.Values)
             {
-                if (bundle.unloadTime > 0 && t1 >= bundle.unloadTime)
+                if (bundle.unloadTime > 0 && now >= bundle.unloadTime)
                 {
                     bundle.unloadTime = 0;
                     bundle.ab.Unload(true);
@@ -330,11 +330,6 @@ public class ResourceManager
         {
             if (cref++ == 0)
             {
-                if (unloadTime > 0)
-                {
-                    unloadTime = 0;
-                    return;
-                }
                 if (unloadTime > 0)
                 {
                     unloadTime = 0;
