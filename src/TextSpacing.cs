@@ -26,38 +26,37 @@ public class TextSpacing : BaseMeshEffect {
 
         List<UIVertex> verList = new List<UIVertex>();
         vh.GetUIVertexStream(verList);
-        int _indexCount = vh.currentIndexCount;
  
-        string[] _lines = text.text.Split('\n');
-        Line[] _lineList = new Line[_lines.Length];
+        string[] lines = text.text.Split('\n');
+        Line[] lineList = new Line[lines.Length];
 
         // Every line except the last counts one extra character for its newline. A single line is
         // handled by the first branch, so it also gets the extra character.
-        for (int i = 0; i < _lineList.Length; i++)
+        for (int i = 0; i < lineList.Length; i++)
         {
             if (i == 0)
             {
-                _lineList[i] = new Line(0, _lines[i].Length+1);
+                lineList[i] = new Line(0, lines[i].Length+1);
             }
-            else if (i > 0 && i < _lineList.Length - 1)
+            else if (i < lineList.Length - 1)
             {
-                _lineList[i] = new Line(_lineList[i - 1].EndVertexIndex + 1, _lines[i].Length + 1);
+                lineList[i] = new Line(lineList[i - 1].EndVertexIndex + 1, lines[i].Length + 1);
             }
             else
             {
-                _lineList[i] = new Line(_lineList[i - 1].EndVertexIndex + 1, _lines[i].Length);
+                lineList[i] = new Line(lineList[i - 1].EndVertexIndex + 1, lines[i].Length);
             }
         }
 
-        for (int i = 0; i < _lineList.Length; i++) {
+        for (int i = 0; i < lineList.Length; i++) {
 
             // Starts at +6 so the first glyph of each line stays in place.
-            for (int x = _lineList[i].StartVertexIndex + 6; x <= _lineList[i].EndVertexIndex ; x++) 
+            for (int x = lineList[i].StartVertexIndex + 6; x <= lineList[i].EndVertexIndex ; x++) 
             {
                 if (x >= 0 && x < verList.Count)
                 {
                     UIVertex vt = verList[x];
-                    vt.position += new Vector3(_textSpacing * ((x - _lineList[i].StartVertexIndex)/6), 0, 0);
+                    vt.position += new Vector3(_textSpacing * ((x - lineList[i].StartVertexIndex)/6), 0, 0);
                     verList[x] = vt;
 
                     // The stream holds 6 vertices per quad and the helper holds 4. Stream 0-2 map

@@ -30,7 +30,7 @@ public class UIImage : Image
     /// </summary>
     private bool intersect(Vector2 target, Vector2[] points, Camera eventCamera)
     {
-        Vector2 p1 = new Vector2(-10000, -10000); ;
+        Vector2 p1 = new Vector2(-10000, -10000);
         Vector2 p2;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, target, eventCamera, out p2);
         int n = 0;
@@ -74,7 +74,6 @@ public class UIImage : Image
         }
         hollowTex.SetPixels(0, 0, hollowTex.width, hollowTex.height, colors);
 
-        Rect tRect = new Rect(0, 0, hollowTex.width, hollowTex.height);
         for (int i = 0; i != hollows.Length; i++)
         {
             Rect rect = hollows[i];
