@@ -41,13 +41,13 @@ namespace sdk
         public void exitGame()
         {
             Debug.Log("exitGame == ");
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             // When there is no current activity, this only logs. No callback is sent, so a caller
             // waiting for a result gets none.
-            if (null != jobj_jw_sdk)
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("exit");
+                activity.Call("exit");
             }
             else
             {
@@ -57,11 +57,11 @@ namespace sdk
 
         public void init(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("init");
+                activity.Call("init");
             }
             else
             {
@@ -71,11 +71,11 @@ namespace sdk
 
         public void login(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("login");
+                activity.Call("login");
             }
             else
             {
@@ -85,11 +85,11 @@ namespace sdk
 
         public void logout(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("logout");
+                activity.Call("logout");
             }
             else
             {
@@ -99,13 +99,13 @@ namespace sdk
 
         public void pay(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
                 // The Java side receives the Data.serialize() text, "key=value" rows joined by
                 // ';', and must split it in that format.
-                jobj_jw_sdk.Call("pay", data.serialize());
+                activity.Call("pay", data.serialize());
             }
             else
             {
@@ -115,11 +115,11 @@ namespace sdk
 
         public void create(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("create",data.serialize());
+                activity.Call("create",data.serialize());
             }
             else
             {
@@ -129,11 +129,11 @@ namespace sdk
 
         public void upgrade(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("upgrade",data.serialize());
+                activity.Call("upgrade",data.serialize());
             }
             else
             {
@@ -143,11 +143,11 @@ namespace sdk
 
         public void enter(Data data)
         {
-            AndroidJavaClass jcls_jw_sdk = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jobj_jw_sdk = jcls_jw_sdk.GetStatic<AndroidJavaObject>("currentActivity");
-            if (null != jobj_jw_sdk)
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if (null != activity)
             {
-                jobj_jw_sdk.Call("enter",data.serialize());
+                activity.Call("enter",data.serialize());
             }
             else
             {
