@@ -139,15 +139,15 @@ public class ByteBuffer
         }
         else
         {
-            long oldSize = ms.Position;
+            long start = ms.Position;
             writeByte(0);
             bw.Write(v.ToCharArray());
-            long curSize = ms.Position - oldSize - 1;
-            long curPosition = ms.Position;
-            ms.Position = oldSize;
-            if (this.writeLength(Convert.ToInt32(curSize) + 1) == 1)
+            long count = ms.Position - start - 1;
+            long end = ms.Position;
+            ms.Position = start;
+            if (this.writeLength(Convert.ToInt32(count) + 1) == 1)
             {
-                ms.Position = curPosition;
+                ms.Position = end;
             }
             else
             {
@@ -203,14 +203,14 @@ public class ByteBuffer
     {
         var temp = BitConverter.GetBytes(br.ReadInt64());
         Array.Reverse(temp);
-        return (double)BitConverter.ToInt64(temp, 0);
+        return BitConverter.ToInt64(temp, 0);
     }
 
     public double readULong()
     {
         var temp = BitConverter.GetBytes(br.ReadUInt64());
         Array.Reverse(temp);
-        return (double)BitConverter.ToUInt64(temp, 0);
+        return BitConverter.ToUInt64(temp, 0);
     }
 
     public float readFloat()
