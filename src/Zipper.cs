@@ -28,14 +28,14 @@ public class Zipper
             return bytes;
         }
         byte[] properties = new byte[5];
-        byte[] temp = new byte[8];
+        byte[] size = new byte[8];
         var decoder = new SevenZip.Compression.LZMA.Decoder();
         var input = new MemoryStream(bytes);
         var output = new MemoryStream();
         input.Read(properties, 0, 5);
-        input.Read(temp, 0, 8);
+        input.Read(size, 0, 8);
         decoder.SetDecoderProperties(properties);
-        decoder.Code(input, output, input.Length, BitConverter.ToInt64(temp, 0), cp);
+        decoder.Code(input, output, input.Length, BitConverter.ToInt64(size, 0), cp);
         return output.ToArray();
     }
 }
