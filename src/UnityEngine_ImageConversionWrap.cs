@@ -11,18 +11,17 @@ public class UnityEngine_ImageConversionWrap
 	public static void Register(LuaState L)
 	{
 		L.BeginStaticLibs("ImageConversion");
-		L.RegFunction("EncodeToTGA", new LuaCSFunction(UnityEngine_ImageConversionWrap.EncodeToTGA));
-		L.RegFunction("EncodeToPNG", new LuaCSFunction(UnityEngine_ImageConversionWrap.EncodeToPNG));
-		L.RegFunction("EncodeToJPG", new LuaCSFunction(UnityEngine_ImageConversionWrap.EncodeToJPG));
-		L.RegFunction("EncodeToEXR", new LuaCSFunction(UnityEngine_ImageConversionWrap.EncodeToEXR));
-		L.RegFunction("LoadImage", new LuaCSFunction(UnityEngine_ImageConversionWrap.LoadImage));
+		L.RegFunction("EncodeToTGA", EncodeToTGA);
+		L.RegFunction("EncodeToPNG", EncodeToPNG);
+		L.RegFunction("EncodeToJPG", EncodeToJPG);
+		L.RegFunction("EncodeToEXR", EncodeToEXR);
+		L.RegFunction("LoadImage", LoadImage);
 		L.EndStaticLibs();
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EncodeToTGA(IntPtr L)
 	{
-		int result;
 		try
 		{
 			// A call with any other number of arguments is rejected before the texture is read.
@@ -30,120 +29,112 @@ public class UnityEngine_ImageConversionWrap
 			Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 			byte[] d = ImageConversion.EncodeToTGA(tex);
 			ToLua.Push(L, d);
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
 			// Any exception thrown by the checks or by Unity becomes a Lua error here instead of
 			// crossing the native boundary.
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EncodeToPNG(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 1);
 			Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 			byte[] d = ImageConversion.EncodeToPNG(tex);
 			ToLua.Push(L, d);
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EncodeToJPG(IntPtr L)
 	{
-		int result;
 		try
 		{
 			// Overloads are picked by the number of values on the Lua stack, so extra trailing
 			// arguments, even nil, reach the error branch.
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 1)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 1)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 				byte[] d = ImageConversion.EncodeToJPG(tex);
 				ToLua.Push(L, d);
-				result = 1;
+				return 1;
 			}
-			else if (num == 2)
+			else if (count == 2)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 				// The Lua number is truncated toward zero by the cast, so a quality of 74.9
 				// becomes 74.
 				int quality = (int)LuaDLL.luaL_checknumber(L, 2);
-				byte[] d2 = ImageConversion.EncodeToJPG(tex, quality);
-				ToLua.Push(L, d2);
-				result = 1;
+				byte[] d = ImageConversion.EncodeToJPG(tex, quality);
+				ToLua.Push(L, d);
+				return 1;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.EncodeToJPG");
+				return LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.EncodeToJPG");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int EncodeToEXR(IntPtr L)
 	{
-		int result;
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 1)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 1)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 				byte[] d = ImageConversion.EncodeToEXR(tex);
 				ToLua.Push(L, d);
-				result = 1;
+				return 1;
 			}
-			else if (num == 2)
+			else if (count == 2)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 				// The flags must arrive as a boxed EXRFlags object; a plain Lua number fails this
 				// check and raises an error.
 				Texture2D.EXRFlags flags = (Texture2D.EXRFlags)ToLua.CheckObject(L, 2, typeof(Texture2D.EXRFlags));
-				byte[] d2 = ImageConversion.EncodeToEXR(tex, flags);
-				ToLua.Push(L, d2);
-				result = 1;
+				byte[] d = ImageConversion.EncodeToEXR(tex, flags);
+				ToLua.Push(L, d);
+				return 1;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.EncodeToEXR");
+				return LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.EncodeToEXR");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int LoadImage(IntPtr L)
 	{
-		int result;
 		try
 		{
 			// LoadImage accepts two or three arguments only; a single texture argument has no
 			// overload here.
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 2)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 2)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
 				byte[] data = ToLua.CheckByteBuffer(L, 2);
@@ -151,26 +142,25 @@ public class UnityEngine_ImageConversionWrap
 				// error.
 				bool b = ImageConversion.LoadImage(tex, data);
 				LuaDLL.lua_pushboolean(L, b);
-				result = 1;
+				return 1;
 			}
-			else if (num == 3)
+			else if (count == 3)
 			{
 				Texture2D tex = (Texture2D)ToLua.CheckObject(L, 1, typeof(Texture2D));
-				byte[] data2 = ToLua.CheckByteBuffer(L, 2);
+				byte[] data = ToLua.CheckByteBuffer(L, 2);
 				bool markNonReadable = LuaDLL.luaL_checkboolean(L, 3);
-				bool b2 = ImageConversion.LoadImage(tex, data2, markNonReadable);
-				LuaDLL.lua_pushboolean(L, b2);
-				result = 1;
+				bool b = ImageConversion.LoadImage(tex, data, markNonReadable);
+				LuaDLL.lua_pushboolean(L, b);
+				return 1;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.LoadImage");
+				return LuaDLL.luaL_throw(L, "invalid arguments to method: UnityEngine.ImageConversion.LoadImage");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 }
