@@ -156,17 +156,17 @@ public class DoTweenHelper {
     /// stays null and a non-null callback throws.
     /// </summary>
     public Tweener ChineseText(GameObject go, string to, float duration, LuaFunction luafunc, bool rich, Ease ease) {
-        Text temp = go.GetComponent<Text>();
+        Text text = go.GetComponent<Text>();
         Tweener tw = null;
-        if (temp != null) {
+        if (text != null) {
             // Scrambled characters come from the custom set " ", so letters not yet revealed show
             // as spaces.
-            tw = temp.DOText(to, duration, rich, ScrambleMode.Custom, " ").SetEase(ease);
+            tw = text.DOText(to, duration, rich, ScrambleMode.Custom, " ").SetEase(ease);
         }
 
-        UIRichText temp2 = go.GetComponent<UIRichText>();
-        if (temp2 != null) {
-            tw = temp2.DOText(to, duration, rich, ScrambleMode.Custom, " ").SetEase(ease);
+        UIRichText richText = go.GetComponent<UIRichText>();
+        if (richText != null) {
+            tw = richText.DOText(to, duration, rich, ScrambleMode.Custom, " ").SetEase(ease);
         }
         if (luafunc != null) {
             tw.OnComplete(delegate { luafunc.Call(go); });
