@@ -79,12 +79,12 @@ public class UIList : MonoBehaviour {
 		prefab.anchorMax = new Vector2(0, 1);
 		prefab.pivot = new Vector2(0, 1);
 
-		var v = (type == Type.VerticalLeft || type == Type.VerticalRight);
+		var vertical = (type == Type.VerticalLeft || type == Type.VerticalRight);
 		// config scroller
 		scroller.content = content;
 		scroller.viewport = view;
-		scroller.vertical = v;
-		scroller.horizontal = !v;
+		scroller.vertical = vertical;
+		scroller.horizontal = !vertical;
 		scroller.onValueChanged.AddListener((Vector2 pos) => {
 			scrolls += (pos - scrollPos).magnitude;
 			scrollPos = pos;
