@@ -64,7 +64,6 @@ public class NetworkBuffer
         byte[] result = new byte[bodyLen];
         Array.Copy(buffer, ia + headLen, result, 0, bodyLen);
         ia += headLen + bodyLen;
-        headLen = bodyLen = 0;
         return result;
     }
 

@@ -123,16 +123,16 @@ public class NetworkManager
                 {
                     ByteBuffer before = requests.Dequeue();
                     ByteBuffer after = new ByteBuffer();
-                    byte[] buffer = before.toBytes();
-                    byte[] flag = new byte[8];
-                    byte[] body = new byte[buffer.Length - 8];
-                    Array.Copy(buffer, 0, flag, 0, 8);
-                    Array.Copy(buffer, 8, body, 0, body.Length);
-                    byte[] encode = XXTea.encrypt(body, XXTea.XXTEA_KEY);
-                    int len = 8 + encode.Length;
+                    byte[] data = before.toBytes();
+                    byte[] header = new byte[8];
+                    byte[] body = new byte[data.Length - 8];
+                    Array.Copy(data, 0, header, 0, 8);
+                    Array.Copy(data, 8, body, 0, body.Length);
+                    byte[] encrypted = XXTea.encrypt(body, XXTea.XXTEA_KEY);
+                    int len = 8 + encrypted.Length;
                     after.writeLength(len);
-                    after.writeBytes(flag);
-                    after.writeBytes(encode);
+                    after.writeBytes(header);
+                    after.writeBytes(encrypted);
                     st = Status.Writing;
                     try
                     {
@@ -203,8 +203,8 @@ public class NetworkManager
                     {
                         break;
                     }
-                    ByteBuffer ns = new ByteBuffer(bytes);
-                    luaOnReceive.Call(ns);
+                    ByteBuffer packet = new ByteBuffer(bytes);
+                    luaOnReceive.Call(packet);
                 }
             }
         }
