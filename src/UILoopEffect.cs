@@ -129,47 +129,47 @@ public class UILoopEffect : MonoBehaviour
         // May be null when there is no CanvasGroup. Only the alpha animator reads it.
         CanvasGroup cg = GetComponent<CanvasGroup>();
         for (int i = 0; i != configs.Length; ++i) {
-            Config c = configs[i];
-            Animator a = null;
-            switch (c.type)
+            Config config = configs[i];
+            Animator animator = null;
+            switch (config.type)
             {
                 case Config.Type.MoveX:
-                    a = new MoveXAnimator(rt.anchoredPosition.x);
+                    animator = new MoveXAnimator(rt.anchoredPosition.x);
                     break;
                 case Config.Type.MoveY:
-                    a = new MoveYAnimator(rt.anchoredPosition.y);
+                    animator = new MoveYAnimator(rt.anchoredPosition.y);
                     break;
                 case Config.Type.Scale:
-                    a = new ScaleAnimator();
+                    animator = new ScaleAnimator();
                     break;
                 case Config.Type.Rotate:
-                    a = new RotateAnimator();
+                    animator = new RotateAnimator();
                     break;
                 case Config.Type.Alpha:
-                    a = new AlphaAnimator();
+                    animator = new AlphaAnimator();
                     break;
                 default:
                     // An unknown type gets a base animator that does nothing.
-                    a = new Animator();
+                    animator = new Animator();
                     break;
             }
-            a.a = c.a;
-            a.b = c.b;
-            a.t = 0;
-            a.s = c.time;
-            a.rt = rt;
-            a.cg = cg;
-            animators.Add(a);
+            animator.a = config.a;
+            animator.b = config.b;
+            animator.t = 0;
+            animator.s = config.time;
+            animator.rt = rt;
+            animator.cg = cg;
+            animators.Add(animator);
         }
         running = true;
     }
 
     public void start()
     {
-        foreach (var a in animators)
+        foreach (var animator in animators)
         {
-            a.t = 0;
-            a.onUpdate();
+            animator.t = 0;
+            animator.onUpdate();
         }
         running = true;
     }
@@ -180,10 +180,10 @@ public class UILoopEffect : MonoBehaviour
     /// </summary>
     public void stop()
     {
-        foreach (var a in animators)
+        foreach (var animator in animators)
         {
-            a.t = 0;
-            a.onUpdate();
+            animator.t = 0;
+            animator.onUpdate();
         }
         running = false;
     }
@@ -205,9 +205,9 @@ public class UILoopEffect : MonoBehaviour
             return;
         }
         float dt = Time.deltaTime;
-        foreach (var a in animators)
+        foreach (var animator in animators)
         {
-            a.update(dt);
+            animator.update(dt);
         }
     }
 }
