@@ -31,24 +31,20 @@ public class UIClicker : MonoBehaviour, IPointerClickHandler
             // difference. E.g. design 1280 with runtime 1080 adds 100.
             float ratioScreen2Runtime = screenRuntimeWidth / Screen.width;
 
-            float xScreen = (Input.mousePosition.x * ratioScreen2Runtime);
+            float xScreen = Input.mousePosition.x * ratioScreen2Runtime;
 
             float ratioScreen2RuntimeY = screenRuntimeHeight / Screen.height;
 
-            float yScreen = (Input.mousePosition.y * ratioScreen2RuntimeY);
+            float yScreen = Input.mousePosition.y * ratioScreen2RuntimeY;
 
             float offsetX = (screenDesignWidth - screenRuntimeWidth) / 2;
 
             float offsetY = (screenDesignHeight - screenRuntimeHeight) / 2;
 
-            float x1 = xScreen + offsetX;
+            int x = (int)(xScreen + offsetX - rt.anchoredPosition.x);
+            int y = (int)(yScreen + offsetY - rt.anchoredPosition.y);
 
-            float y1 = yScreen + offsetY;
-
-            int x2 = (int)(x1 - rt.anchoredPosition.x);
-            int y2 = (int)(y1 - rt.anchoredPosition.y);
-
-            luaOnClick.Call(luaTable, x2, y2);
+            luaOnClick.Call(luaTable, x, y);
         }
     }
 
